@@ -1,4 +1,3 @@
-using QuateVia.metrics;
 using QuateVia.user;
 using UnityEngine;
 

@@ -1,14 +1,12 @@
 using UnityEngine;
 using Quatevia.levels;
 using QuateVia;
-using Vectrosity;
 using QuateVia.player;
 using QuateVia.levelchooser;
 using QuateVia.files;
 using QuateVia.adaptation;
 using QuateVia.player.stats;
 using QuateVia.game;
-using QuateVia.util;
 using QuateVia.game.Reward;
 using QuateVia.adaptation.dimension;
 using QuateVia.levels;

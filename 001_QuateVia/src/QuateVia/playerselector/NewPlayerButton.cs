@@ -1,11 +1,6 @@
 using UnityEngine;
-using QuateVia.metrics;
 using QuateVia.player;
-using QuateVia.auth;
 using QuateVia.user;
-using QuateVia.network;
-using QuateVia.logging;
-using GameDataHandler;
 
 namespace QuateVia.playerselector
 {

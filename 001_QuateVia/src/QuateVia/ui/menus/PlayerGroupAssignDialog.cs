@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using QuateVia.connection;
 using QuateVia.player;
-using QuateVia.ui.player;
 using QuateVia.user;
 using UnityEngine;
 using UnityEngine.UI;

@@ -463,7 +463,7 @@ namespace QuateVia.ui.menus
                 // We need administrator's password to set the PIN if on teacher mode!
                 PasswordChecker.PasswordCheck(delegate (PasswordChecker.PasswordResult pwResult)
                 {
-                    if (pwResult == PasswordChecker.PasswordResult.CorrectPassword)
+                    if (pwResult == PasswordChecker.PasswordResult.Correct)
                     {
                         PerformSetPlayerPIN(CurrentPlayer);
                     }

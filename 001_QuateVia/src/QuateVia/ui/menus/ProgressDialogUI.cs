@@ -235,7 +235,7 @@ namespace QuateVia.ui.menus
 		/// <param name="indeterminate">If true, the progress bar is running indeterminately.</param>
 		/// <param name="allowCancel">If true, the cancel button is enabled.</param>
 		/// <returns>The instance of the progress dialog.</returns>
-		public static ProgressDialogUI ShowProgressDialog(string title, bool indeterminate, bool allowCancel)
+		public static ProgressDialogUI ShowProgressDialog(string title, bool indeterminate, bool allowCancel = false)
 		{
 			var progressParams = new ProgressParams("ProgressDialog", 0f, 1f, true);
 			var progressUpdate = new ProgressUpdate(title, null, 0f, indeterminate, allowCancel);

@@ -1,0 +1,4 @@
+namespace QuateVia
+{
+	public delegate void DefaultDelegate();
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace QuateVia
+{
+	public static class ErrorLog
+	{
+		public static void LogInfo(string message)
+		{
+			Debug.Log(message);
+		}
+	}
+}

@@ -1,0 +1,32 @@
+using UnityEngine;
+
+namespace QuateVia
+{
+	/// <summary>
+	/// Base of the components that run a module scene (player selector, player manager, level
+	/// selector, the trial games).
+	/// </summary>
+	public class GameModule : MonoBehaviour
+	{
+		/// <summary>
+		/// The module of the loaded scene, or null when there is none.
+		/// </summary>
+		public static GameModule FindModule()
+		{
+			return FindObjectOfType<GameModule>();
+		}
+
+		public static T FindModule<T>() where T : GameModule
+		{
+			return FindObjectOfType<T>();
+		}
+
+		/// <summary>
+		/// Called before the module is left; returns false to stay in the module.
+		/// </summary>
+		public virtual bool ExitModule()
+		{
+			return true;
+		}
+	}
+}

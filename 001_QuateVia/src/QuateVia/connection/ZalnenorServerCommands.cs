@@ -1,0 +1,35 @@
+namespace QuateVia.connection
+{
+	/// <summary>
+	/// The commands a request packet can carry. The client and the server share this enum, so the
+	/// numeric values only need to agree between the two.
+	/// </summary>
+	public enum ZalnenorServerCommands
+	{
+		VALIDATE_PLAYER_CODE,
+		ADD_PLAYERGROUP,
+		UPDATE_PLAYERGROUP,
+		REMOVE_PLAYERGROUP,
+		ADD_PLAYERS_TO_GROUP,
+		REMOVE_PLAYERS_FROM_GROUP,
+		REGISTER_PLAYER,
+		GET_PLAYERGROUPS_AND_PLAYERS,
+		GET_PLAYERS_OF_GROUP,
+		FETCH_RESEARCH_CODES,
+		GET_PLAYER_PROFILES,
+		SEND_MINILOGS,
+		GET_MINILOGS,
+		SET_GAME_STATE,
+		GET_GAME_STATE,
+		GET_PLAYER_TOKEN,
+		GET_PLAYER_IDS_RESEARCH,
+		GET_GAME_SETTINGS,
+		SET_GAME_SETTINGS,
+		SHARE_PLAYERGROUP,
+		SHARE_PLAYERS,
+		LIST_PENDING_SHARES,
+		LIST_CREATED_SHARES,
+		CONFIRM_SHARE,
+		SET_PLAYER_PIN
+	}
+}

@@ -1,0 +1,15 @@
+using System;
+
+namespace QuateVia.ingame
+{
+	/// <summary>
+	/// Events of the trial state machine.
+	/// </summary>
+	public class TrialEvents
+	{
+		/// <summary>
+		/// Raised each time a trial becomes active.
+		/// </summary>
+		public event Action TrialActiveEvent;
+	}
+}

@@ -1,0 +1,11 @@
+namespace QuateVia.ingame
+{
+	/// <summary>
+	/// Outcome of a trial, read when the trial ends.
+	/// </summary>
+	public enum TrialResult
+	{
+		CorrectOnFirst,
+		Wrong,
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace QuateVia.ingame.digging
+{
+	/// <summary>
+	/// One block of the digging ground.
+	/// </summary>
+	public class Block : MonoBehaviour
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace QuateVia.ingame.sentenceforming
+{
+	/// <summary>
+	/// A sentence piece.
+	/// </summary>
+	public class SentenceTrialObject : BaseTrialObject
+	{
+	}
+}

@@ -1,0 +1,7 @@
+namespace QuateVia.levels
+{
+	public class InstructionSettings
+	{
+		public string instructionsText;
+	}
+}

@@ -1,0 +1,16 @@
+namespace QuateVia.player
+{
+	/// <summary>
+	/// Keys of the settings stored in a player's progress.
+	/// </summary>
+	public enum ProgressID
+	{
+		levelQueue,
+		LevelsFile,
+		adaptationItemKnowledgeLimit,
+		letterCase,
+		readingLevelSetting,
+		LevelSelectorShouldResetLevels,
+		FreestyleFormingProgress
+	}
+}

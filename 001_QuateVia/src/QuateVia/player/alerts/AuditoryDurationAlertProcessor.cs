@@ -1,0 +1,27 @@
+using System;
+using QuateVia.Protobuf.Logging;
+
+namespace QuateVia.player.alerts
+{
+	public class AuditoryDurationAlertProcessor : IPlayerDataListener
+	{
+		public AuditoryDurationAlertProcessor()
+		{
+		}
+
+		public void OnPlayerDataProcessBegin(Player player)
+		{
+			throw new NotImplementedException();
+		}
+
+		public bool OnPlayerDataProcessTrial(Player player, ProtoMiniLogTrial trial, ProtoMiniLog log)
+		{
+			throw new NotImplementedException();
+		}
+
+		public void OnPlayerDataProcessEnd(Player player)
+		{
+			throw new NotImplementedException();
+		}
+	}
+}
