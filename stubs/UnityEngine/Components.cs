@@ -43,6 +43,8 @@ namespace UnityEngine
 		public float alpha { get { return alphaValue; } set { alphaValue = Mathf.Clamp01(value); } }
 		public bool interactable { get; set; } = true;
 		public bool blocksRaycasts { get; set; } = true;
+		/// <summary>When set, groups above this one do not limit the objects below it.</summary>
+		public bool ignoreParentGroups { get; set; }
 	}
 
 	public class Renderer : Component

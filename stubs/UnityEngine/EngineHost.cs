@@ -160,6 +160,9 @@ namespace UnityEngine
 		public static Component AddComponent(GameObject target, Type type) => Engine.AddComponent(target, type);
 		public static void SetTag(GameObject target, string tag) => target.tag = tag;
 		public static string GetTag(GameObject target) => target.tag;
+		/// <summary>Wires a parameterless method to an event that has an argument (the argument is
+		/// dropped), as Unity's inspector can; Instantiate keeps it like other listeners bound to an object.</summary>
+		public static void AddVoidListener(Events.UnityEventBase target, Events.UnityAction call) => target.Add(call);
 		public static AudioMixerGroup CreateMixerGroup(AudioMixer mixer) => new AudioMixerGroup { mixer = mixer };
 
 		/// <summary>A user's click: presses an interactable Button or flips a Toggle; false if

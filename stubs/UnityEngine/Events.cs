@@ -30,7 +30,9 @@ namespace UnityEngine.Events
 	{
 		public void AddListener(UnityAction<T0> call) => Add(call);
 		public void RemoveListener(UnityAction<T0> call) => Remove(call);
-		public void Invoke(T0 arg0) { foreach (Delegate d in listeners.ToArray()) ((UnityAction<T0>)d)(arg0); }
+		/// <summary>A parameterless listener (EngineHost.AddVoidListener, as the inspector wires one)
+		/// is called without the argument.</summary>
+		public void Invoke(T0 arg0) { foreach (Delegate d in listeners.ToArray()) if (d is UnityAction a) a(); else ((UnityAction<T0>)d)(arg0); }
 	}
 }
 

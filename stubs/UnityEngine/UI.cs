@@ -36,13 +36,22 @@ namespace UnityEngine.UI
 		/// <summary>The target graphic; unless set, the Image on the same object.</summary>
 		public Image image { get { return imageValue ? imageValue : GetComponent<Image>(); } set { imageValue = value; } }
 
-		/// <summary>Interactable, and no CanvasGroup above forbids interaction.</summary>
+		/// <summary>Interactable, and no CanvasGroup above forbids interaction (up to one that
+		/// ignores its parent groups).</summary>
 		public bool IsInteractable()
 		{
 			if (!interactableValue) return false;
 			for (Transform t = transform; t != null; t = t.parent)
+			{
+				bool top = false;
 				foreach (CanvasGroup g in t.GetComponents<CanvasGroup>())
-					if (g.enabled && !g.interactable) return false;
+				{
+					if (!g.enabled) continue;
+					if (!g.interactable) return false;
+					top |= g.ignoreParentGroups;
+				}
+				if (top) break;
+			}
 			return true;
 		}
 	}

@@ -119,6 +119,7 @@ namespace QuateVia
 			musicEngine.musicSource = music.AddComponent<AudioSource>();
 			musicEngine.audioMixer = mixer;
 			musicEngine.LoadMusicVolume();
+			musicEngine.MusicToggled();
 			SoundEngine soundEngine = CreatePersistentObject("SoundEngine").AddComponent<SoundEngine>();
 			soundEngine.audioMixer = mixer;
 			soundEngine.LoadEffectsVolume();
