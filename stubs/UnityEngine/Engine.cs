@@ -533,9 +533,11 @@ namespace UnityEngine
 			return true;
 		}
 
-		internal static void StepCoroutines()
+		/// <summary>Resumes the coroutines that were running when the frame began; one started during
+		/// this frame's Start or Update waits for the next frame.</summary>
+		static void StepCoroutines(Coroutine[] due)
 		{
-			foreach (Coroutine co in coroutines.ToArray())
+			foreach (Coroutine co in due)
 			{
 				if (co.done) continue;
 				if (co.owner.destroyed || !co.owner.go.Live) { co.Stop(); continue; }
@@ -549,6 +551,7 @@ namespace UnityEngine
 			Time.Advance();
 			Input.NextFrame();
 			RunPendingLoads();
+			Coroutine[] due = coroutines.ToArray();
 			List<MonoBehaviour> list = new List<MonoBehaviour>();
 			foreach (GameObject g in AllObjects(true))
 				foreach (Component c in g.comps) if (c is MonoBehaviour m) list.Add(m);
@@ -559,7 +562,7 @@ namespace UnityEngine
 				if (Send(m, "Start") is IEnumerator e) StartCoroutine(m, e);
 			}
 			foreach (MonoBehaviour m in list) if (m.started && m.ActiveAndEnabled) Send(m, "Update");
-			StepCoroutines();
+			StepCoroutines(due);
 			foreach (MonoBehaviour m in list) if (m.started && m.ActiveAndEnabled) Send(m, "LateUpdate");
 			foreach (var p in pendingDestroys.ToArray())
 			{

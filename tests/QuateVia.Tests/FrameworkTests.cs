@@ -182,6 +182,31 @@ namespace QuateVia.Tests
 			Assert.Same(error, lastMenu);
 			Assert.Equal(new[] { "confirm True", "confirm False" }, answers);
 			Assert.False(confirm.activeSelf || error.activeSelf);
+
+			// A dialog asked again while open answers its first question no and is open once.
+			menus.ShowConfirmDialog("Delete", "First?", delegate(bool yes) { answers.Add("first " + yes); });
+			menus.ShowConfirmDialog("Delete", "Second?", delegate(bool yes) { answers.Add("second " + yes); });
+			confirm.GetComponent<DialogMenu>().Yes();
+			Assert.Equal(new[] { "confirm True", "confirm False", "first False", "second True" }, answers);
+			Assert.Null(menus.CurrentMenu);
+		}
+
+		[Fact]
+		public void ActionsQueuedFromAWorkerThreadRunOnceOnTheFrameLoopEvenWhenOneThrows()
+		{
+			Boot();
+			var ran = new List<string>();
+			var worker = new System.Threading.Thread(delegate()
+			{
+				Loom.QueueOnMainThread(delegate { ran.Add("first"); });
+				Loom.QueueOnMainThread(delegate { throw new InvalidOperationException(); });
+			});
+			worker.Start();
+			worker.Join();
+			Assert.Empty(ran);
+
+			EngineHost.RunFrames(3);
+			Assert.Equal(new[] { "first" }, ran);
 		}
 
 		[Fact]

@@ -170,18 +170,19 @@ namespace QuateVia.Tests
 		public void TheSoundMenuAndVolumePanelLoadAndSaveTheVolumesAndSetTheMixer()
 		{
 			Directory.CreateDirectory(dataFolder);
-			File.WriteAllText(Path.Combine(dataFolder, "LocalSettings.txt"), "MusicVolume=0.5\nEffectsVolume=0.25\n");
+			File.WriteAllText(Path.Combine(dataFolder, "LocalSettings.txt"), "MusicVolume=0\nEffectsVolume=0.25\n");
 			Start();
 			AudioSource music = MusicEngine.Instance.musicSource;
-			Assert.True(music.isPlaying);
-			Run("click Canvas/SoundButton");
 			Assert.False(music.isPlaying);
-			Assert.Equal(0.5f, Get<Slider>("Menus/SoundMenu/music").value);
+			Run("click Canvas/SoundButton");
+			Assert.Equal(0.25f, Get<Slider>("Menus/SoundMenu/effects").value);
+			Run("choose Menus/SoundMenu/music 0.5");
 			Assert.Equal(BaseSoundEngine.VolumeToGain(0.5f), Gain("MusicVolume"));
 			Run("choose Menus/SoundMenu/effects 0");
 			Assert.Equal(-80f, Gain("EffectsVolume"));
 			Assert.True(Shown("Menus/SoundMenu/effects/disabledIcon"));
 			Run("click Menus/SoundMenu/SaveButton", "click Menus/SoundMenu/BackButton");
+			// Music that was off starts when the menu closes after its volume was raised.
 			Assert.True(music.isPlaying);
 			Assert.Contains("EffectsVolume=0", File.ReadAllLines(Path.Combine(dataFolder, "LocalSettings.txt")));
 
@@ -192,6 +193,8 @@ namespace QuateVia.Tests
 			Assert.True(music.isPlaying);
 			Assert.Equal(0f, Gain("MusicVolume"));
 			Assert.Contains("MusicVolume=1", File.ReadAllLines(Path.Combine(dataFolder, "LocalSettings.txt")));
+			Run("click Canvas/SoundButton");
+			Assert.False(music.isPlaying);
 		}
 
 		[Fact]

@@ -11,7 +11,6 @@ namespace QuateVia
 	public class Loom : MonoBehaviour
 	{
 		private static readonly List<Action> queued = new List<Action>();
-		private readonly List<Action> running = new List<Action>();
 
 		/// <summary>
 		/// Queues an action to run on the main thread; may be called from any thread.
@@ -26,16 +25,16 @@ namespace QuateVia
 
 		private void Update()
 		{
+			Action[] actions;
 			lock (queued)
 			{
-				running.AddRange(queued);
+				actions = queued.ToArray();
 				queued.Clear();
 			}
-			foreach (var action in running)
+			foreach (var action in actions)
 			{
 				action();
 			}
-			running.Clear();
 		}
 	}
 }

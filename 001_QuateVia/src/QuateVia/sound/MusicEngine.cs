@@ -31,7 +31,11 @@ namespace QuateVia.sound
 			if (pause)
 				musicSource.Pause();
 			else
+			{
 				musicSource.UnPause();
+				// Music that was off at zero volume starts if its volume was raised meanwhile.
+				MusicToggled();
+			}
 		}
 
 		/// <summary>

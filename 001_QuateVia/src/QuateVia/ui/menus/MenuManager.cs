@@ -54,6 +54,9 @@ namespace QuateVia.ui.menus
 
 			if (CurrentMenu != null)
 				HideMenu(CurrentMenu);
+			// A menu shown again while still open ends its earlier use and moves to the top.
+			if (history.Remove(menu))
+				menu.CallListeners();
 			history.Add(menu);
 			if (!visited.Contains(menu))
 				visited.Add(menu);
