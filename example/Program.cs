@@ -15,10 +15,10 @@ namespace QuateVia.Host
 	/// </summary>
 	public class HostOptions
 	{
-		public string Edition, DataFolder, ServerURL, Account;
+		public string Edition, DataFolder, ServerURL, Account, Password;
 		public float Dpi = -1f;
 
-		public const string Usage = "usage: dotnet run --project example -- [--edition GameID] [--data DIR] [--server http://127.0.0.1:PORT/] [--account NAME] [--dpi DPI]";
+		public const string Usage = "usage: dotnet run --project example -- [--edition GameID] [--data DIR] [--server http://127.0.0.1:PORT/] [--account NAME] [--password PASSWORD] [--dpi DPI]";
 
 		public static HostOptions Parse(string[] args)
 		{
@@ -33,6 +33,7 @@ namespace QuateVia.Host
 					case "--data": o.DataFolder = Path.GetFullPath(value); break;
 					case "--server": o.ServerURL = value; break;
 					case "--account": o.Account = value; break;
+					case "--password": o.Password = value; break;
 					case "--dpi": o.Dpi = float.Parse(value, CultureInfo.InvariantCulture); break;
 					default: throw new ArgumentException("unknown option " + args[i - 1]);
 				}
@@ -48,6 +49,7 @@ namespace QuateVia.Host
 			if (DataFolder != null) sb.Append("dataFolder=").Append(DataFolder).Append('\n');
 			if (ServerURL != null) sb.Append("serverURL=").Append(ServerURL).Append('\n');
 			if (Account != null) sb.Append("account=").Append(Account).Append('\n');
+			if (Password != null) sb.Append("password=").Append(Password).Append('\n');
 			return sb.ToString();
 		}
 	}

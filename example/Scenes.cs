@@ -39,6 +39,9 @@ namespace QuateVia.Host
 			EngineHost.RegisterScene("Boot", Boot);
 			EngineHost.RegisterScene(SceneName.PlayerSelector.ToString(), PlayerSelector);
 			EngineHost.RegisterScene("Test", Test);
+			// Scenes still without their objects: the player manager and the player creation scenes.
+			foreach (SceneName empty in new[] { SceneName.PlayerManager, SceneName.LootBoxScreen, SceneName.CardProjectUserRegistrationScreen })
+				EngineHost.RegisterScene(empty.ToString(), () => { });
 			Prefabs.Register();
 		}
 
@@ -143,14 +146,49 @@ namespace QuateVia.Host
 		}
 
 		/// <summary>
-		/// The player selector without players (those come later): its module, the title logo, and
-		/// the buttons of the menus: exit, sound, resolution, and the volume panel.
+		/// The player selector: its module with the player list and its entry model (a button with
+		/// a Name text), the search field with its error mark and shake, the group list, the user
+		/// name panel, the new player and player manager buttons, the title logo, and the buttons
+		/// of the menus: exit, sound, resolution, and the volume panel.
 		/// </summary>
 		static void PlayerSelector()
 		{
-			new GameObject("PlayerSelector").AddComponent<PlayerSelector>();
+			PlayerSelector selector = new GameObject("PlayerSelector").AddComponent<PlayerSelector>();
 			Transform canvas = UI<Canvas>("Canvas", null).transform;
 			canvas.GetComponent<Canvas>().worldCamera = Game.GetGUICamera();
+			selector.playerList = UI("PlayerList", canvas).transform;
+			selector.playerEntryModel = Button("PlayerEntry", canvas).gameObject;
+			UI<TextMeshProUGUI>("Name", selector.playerEntryModel.transform);
+			selector.playerEntryModel.SetActive(false);
+
+			PlayerSearchField search = UI<PlayerSearchField>("PlayerSearchField", canvas);
+			Bind(search, "playerSelector", selector);
+			TMP_InputField input = UI<TMP_InputField>("inputField", search.transform);
+			input.gameObject.AddComponent<Image>();
+			Shake shake = input.gameObject.AddComponent<Shake>();
+			shake.enabled = false;
+			Bind(search, "shake", shake);
+			Fill(search);
+			search.transform.Find("exclamation").gameObject.SetActive(false);
+			EngineHost.AddVoidListener(input.onValueChanged, search.TextUpdated);
+			EngineHost.AddVoidListener(input.onEndEdit, search.EndEdit);
+
+			// The group list fills itself in OnEnable, so it is enabled once its fields are set.
+			GameObject groupsObject = UI("PlayerGroupList", canvas);
+			groupsObject.SetActive(false);
+			PlayerGroupList groups = Fill(groupsObject.AddComponent<PlayerGroupList>());
+			groups.groupsDropdown.captionText = UI<TextMeshProUGUI>("caption", groups.groupsDropdown.transform);
+			groups.groupsDropdown.onValueChanged.AddListener(groups.GroupChanged);
+			UnityEvent<long> changed = new PlayerGroupChangedEvent();
+			changed.AddListener(selector.PlayerGroupChanged);
+			Bind(groups, "onPlayerGroupChanged", changed);
+			groupsObject.SetActive(true);
+			Fill(UI<LoggedUserName>("LoggedUserName", canvas));
+			NewPlayerButton newPlayer = Button("NewPlayerButton", canvas).gameObject.AddComponent<NewPlayerButton>();
+			newPlayer.GetComponent<Button>().onClick.AddListener(newPlayer.OnClick);
+			Button manager = Button("PlayerManagerButton", canvas);
+			manager.onClick.AddListener(manager.gameObject.AddComponent<PlayerManagerButton>().StartPlayerManager);
+			Bind(manager.gameObject.AddComponent<PlayerManagerButtonVisibility>(), "playerManagerButton", manager);
 			UI<Image>("TitleLogo", canvas).gameObject.AddComponent<LoadTitleLogoSprite>();
 			Button("ExitButton", canvas, () => Open("PlayerSelectorExitMenu"));
 			SoundMenuButton sound = Button("SoundButton", canvas).gameObject.AddComponent<SoundMenuButton>();

@@ -108,6 +108,7 @@ namespace QuateVia
 				config.AuthServerSettings = config.GameServerSettings;
 			}
 			config.Account = settings["account"];
+			config.Password = settings["password"];
 
 			LocalSettingsManager.CreateInstance();
 			// The user handler makes itself on first use; made here so that it exists from the start.
@@ -141,7 +142,7 @@ namespace QuateVia
 		/// </summary>
 		private static Dictionary<string, string> ReadLaunchSettings()
 		{
-			var settings = new Dictionary<string, string> { { "gameID", "" }, { "dataFolder", "" }, { "serverURL", "" }, { "account", "" } };
+			var settings = new Dictionary<string, string> { { "gameID", "" }, { "dataFolder", "" }, { "serverURL", "" }, { "account", "" }, { "password", "" } };
 			foreach (string rawLine in Resources.Load<TextAsset>("LaunchSettings").text.Split('\n'))
 			{
 				string line = rawLine.Trim();

@@ -53,6 +53,11 @@ namespace QuateVia
 		/// </summary>
 		public string Account { get; set; }
 
+		/// <summary>
+		/// The password the account signs in with.
+		/// </summary>
+		public string Password { get; set; }
+
 		public LaunchConfig(GameID gameID)
 		{
 			this.gameID = gameID;

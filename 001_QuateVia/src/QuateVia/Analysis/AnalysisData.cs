@@ -1,5 +1,5 @@
-using System;
 using System.IO;
+using QuateVia.files;
 using QuateVia.player;
 
 namespace QuateVia.Analysis
@@ -10,14 +10,23 @@ namespace QuateVia.Analysis
 	/// </summary>
 	public class AnalysisData
 	{
+		private const string ANALYSIS_FILE = "analysis";
+
 		public long PlayerID { get; set; }
 
 		/// <summary>
-		/// Loads the player's analysis data from local storage.
+		/// Loads the player's analysis data from local storage; empty data when none is stored.
 		/// </summary>
 		public static AnalysisData LoadFromFile(long playerID)
 		{
-			throw new NotImplementedException();
+			AnalysisData data = new AnalysisData();
+			data.PlayerID = playerID;
+			FileInfo file = DataStorage.Instance.GetPlayerGameFile(playerID, ANALYSIS_FILE);
+			if (file.Exists)
+			{
+				data.Deserialize(FileOperations.ReadBinaryFileBytesAuto(file));
+			}
+			return data;
 		}
 
 		/// <summary>
@@ -53,7 +62,7 @@ namespace QuateVia.Analysis
 		/// </summary>
 		public void SaveToDisk(byte[] data)
 		{
-			throw new NotImplementedException();
+			FileOperations.WriteBinaryFileAuto(data, DataStorage.Instance.GetPlayerGameFile(PlayerID, ANALYSIS_FILE));
 		}
 	}
 }

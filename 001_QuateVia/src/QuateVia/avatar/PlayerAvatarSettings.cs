@@ -1,5 +1,5 @@
-using System;
 using System.IO;
+using QuateVia.files;
 using QuateVia.player;
 
 namespace QuateVia.avatar
@@ -49,7 +49,7 @@ namespace QuateVia.avatar
 		/// </summary>
 		public void SaveToDisk(byte[] data)
 		{
-			throw new NotImplementedException();
+			FileOperations.WriteBinaryFileAuto(data, DataStorage.Instance.GetPlayerGameFile(PlayerID, "avatar"));
 		}
 	}
 }

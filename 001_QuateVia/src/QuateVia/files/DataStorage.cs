@@ -35,6 +35,14 @@ namespace QuateVia.files
 		}
 
 		/// <summary>
+		/// The file of the given name in the player's game data.
+		/// </summary>
+		public FileInfo GetPlayerGameFile(long playerID, string fileName)
+		{
+			return new FileInfo(Path.Combine(config.DataFolder, "players", playerID.ToString(), fileName));
+		}
+
+		/// <summary>
 		/// The file of the given name in the user's game data.
 		/// </summary>
 		public FileInfo GetUserGameFile(long userID, string fileName)

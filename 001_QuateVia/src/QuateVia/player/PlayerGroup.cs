@@ -1,5 +1,7 @@
-using System;
 using System.Collections.Generic;
+using System.IO;
+using QuateVia.files;
+using QuateVia.user;
 
 namespace QuateVia.player
 {
@@ -10,8 +12,8 @@ namespace QuateVia.player
 	/// </summary>
 	public class PlayerGroup
 	{
-		private const long DEFAULT_GROUP_ID = -1;
-		private const long ARCHIVED_GROUP_ID = -2;
+		public const long DEFAULT_GROUP_ID = -1;
+		public const long ARCHIVED_GROUP_ID = -2;
 
 		public long groupID;
 		public string groupName;
@@ -63,12 +65,48 @@ namespace QuateVia.player
 		/// </summary>
 		public static PlayerGroup LoadPlayerGroup(long groupID)
 		{
-			throw new NotImplementedException();
+			FileInfo file = GetFile(groupID);
+			if (!file.Exists)
+			{
+				return null;
+			}
+			using (BinaryReader reader = new BinaryReader(new MemoryStream(FileOperations.ReadBinaryFileBytesAuto(file))))
+			{
+				PlayerGroup group = new PlayerGroup(groupID, reader.ReadString());
+				group.isShared = reader.ReadBoolean();
+				int count = reader.ReadInt32();
+				for (int i = 0; i < count; i++)
+				{
+					group.playerIDs.Add(reader.ReadInt64());
+				}
+				return group;
+			}
 		}
 
 		public void SaveToFile()
 		{
-			throw new NotImplementedException();
+			using (MemoryStream stream = new MemoryStream())
+			{
+				using (BinaryWriter writer = new BinaryWriter(stream))
+				{
+					writer.Write(groupName ?? "");
+					writer.Write(isShared);
+					writer.Write(playerIDs.Count);
+					foreach (long playerID in playerIDs)
+					{
+						writer.Write(playerID);
+					}
+				}
+				FileOperations.WriteBinaryFileAuto(stream.ToArray(), GetFile(groupID));
+			}
+		}
+
+		/// <summary>
+		/// Groups are kept with the current user's data.
+		/// </summary>
+		private static FileInfo GetFile(long groupID)
+		{
+			return DataStorage.Instance.GetUserGameFile(UserHandler.Instance.CurrentUser.UserID, "group_" + groupID);
 		}
 
 		/// <summary>

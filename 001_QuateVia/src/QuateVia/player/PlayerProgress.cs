@@ -1,7 +1,11 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using QuateVia.adaptation;
 using QuateVia.adaptation.dimension;
+using QuateVia.files;
 
 namespace QuateVia.player
 {
@@ -27,9 +31,13 @@ namespace QuateVia.player
 			return defaultValue;
 		}
 
+		/// <summary>
+		/// Stores the value; the change is saved with the next batch of PlayerDataSaver.
+		/// </summary>
 		public void SetSetting<T>(ProgressID id, T value, DataChangeImportance importance = DataChangeImportance.Normal)
 		{
 			settings[id] = value;
+			PlayerDataSaver.Instance.ProgressChanged(this);
 		}
 
 		/// <summary>
@@ -44,6 +52,7 @@ namespace QuateVia.player
 				settings[id] = list;
 			}
 			list.AddRange(values);
+			PlayerDataSaver.Instance.ProgressChanged(this);
 		}
 
 		/// <summary>
@@ -75,9 +84,86 @@ namespace QuateVia.player
 			throw new NotImplementedException();
 		}
 
+		/// <summary>
+		/// The player ID and each setting with the type of its value: a string, number, bool or
+		/// enum as text, a collection or dictionary as its count and items.
+		/// </summary>
 		public byte[] Serialize()
 		{
-			throw new NotImplementedException();
+			using (MemoryStream stream = new MemoryStream())
+			{
+				using (BinaryWriter writer = new BinaryWriter(stream))
+				{
+					writer.Write(PlayerID);
+					lock (settings)
+					{
+						writer.Write(settings.Count);
+						foreach (KeyValuePair<ProgressID, object> pair in settings)
+						{
+							writer.Write(pair.Key.ToString());
+							WriteValue(writer, pair.Value);
+						}
+					}
+				}
+				return stream.ToArray();
+			}
+		}
+
+		private static void WriteValue(BinaryWriter writer, object value)
+		{
+			Type type = value.GetType();
+			writer.Write(type.AssemblyQualifiedName);
+			if (value is string || type.IsPrimitive || type.IsEnum)
+			{
+				writer.Write(Convert.ToString(type.IsEnum ? Convert.ToInt64(value) : value, CultureInfo.InvariantCulture));
+			}
+			else if (value is IDictionary)
+			{
+				writer.Write(((IDictionary)value).Count);
+				foreach (DictionaryEntry entry in (IDictionary)value)
+				{
+					WriteValue(writer, entry.Key);
+					WriteValue(writer, entry.Value);
+				}
+			}
+			else
+			{
+				List<object> items = new List<object>();
+				foreach (object item in (IEnumerable)value)
+				{
+					items.Add(item);
+				}
+				writer.Write(items.Count);
+				foreach (object item in items)
+				{
+					WriteValue(writer, item);
+				}
+			}
+		}
+
+		private static object ReadValue(BinaryReader reader)
+		{
+			Type type = Type.GetType(reader.ReadString());
+			if (type == typeof(string) || type.IsPrimitive || type.IsEnum)
+			{
+				string text = reader.ReadString();
+				return type.IsEnum ? Enum.ToObject(type, long.Parse(text)) : Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+			}
+			object value = Activator.CreateInstance(type);
+			int count = reader.ReadInt32();
+			for (int i = 0; i < count; i++)
+			{
+				if (value is IDictionary)
+				{
+					object key = ReadValue(reader);
+					((IDictionary)value).Add(key, ReadValue(reader));
+				}
+				else
+				{
+					type.GetMethod("Add").Invoke(value, new[] { ReadValue(reader) });
+				}
+			}
+			return value;
 		}
 
 		/// <summary>
@@ -85,7 +171,20 @@ namespace QuateVia.player
 		/// </summary>
 		public void Deserialize(byte[] data)
 		{
-			throw new NotImplementedException();
+			using (BinaryReader reader = new BinaryReader(new MemoryStream(data)))
+			{
+				PlayerID = reader.ReadInt64();
+				lock (settings)
+				{
+					settings.Clear();
+					int count = reader.ReadInt32();
+					for (int i = 0; i < count; i++)
+					{
+						ProgressID id = (ProgressID)Enum.Parse(typeof(ProgressID), reader.ReadString());
+						settings[id] = ReadValue(reader);
+					}
+				}
+			}
 		}
 
 		/// <summary>
@@ -93,7 +192,7 @@ namespace QuateVia.player
 		/// </summary>
 		public void SaveToDisk(byte[] data)
 		{
-			throw new NotImplementedException();
+			FileOperations.WriteBinaryFileAuto(data, DataStorage.Instance.GetPlayerGameFile(PlayerID, Player.PROGRESS_FILE));
 		}
 	}
 }

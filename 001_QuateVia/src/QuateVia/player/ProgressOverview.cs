@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using QuateVia.files;
 
 namespace QuateVia.player
 {
@@ -165,7 +166,7 @@ namespace QuateVia.player
 		/// </summary>
 		public void SaveToDisk(long playerID)
 		{
-			throw new NotImplementedException();
+			FileOperations.WriteBinaryFileAuto(Serialize(), DataStorage.Instance.GetPlayerGameFile(playerID, Player.OVERVIEW_FILE));
 		}
 	}
 }

@@ -1,26 +1,112 @@
-using System;
+using System.Collections.Generic;
+using QuateVia.connection;
+using QuateVia.player;
+using QuateVia.Protobuf.User;
+using QuateVia.user;
+using TMPro;
+using UnityEngine;
 
 namespace QuateVia.playerselector
 {
 	/// <summary>
-	/// The module of the player selector scene, which lists the players to choose from.
+	/// The module of the player selector scene, which lists the players of the user's current group
+	/// to choose from. A signed-in user's groups and players are loaded from the server first.
 	/// </summary>
 	public class PlayerSelector : GameModule
 	{
+		/// <summary>
+		/// The list the players are shown in.
+		/// </summary>
+		public Transform playerList;
+
+		/// <summary>
+		/// The inactive entry copied for each player, with the player's name in a text below it.
+		/// </summary>
+		public GameObject playerEntryModel;
+
+		private readonly List<KeyValuePair<Player, GameObject>> entries = new List<KeyValuePair<Player, GameObject>>();
+		private string searchTerm = "";
+		private bool loadingPlayers = true;
+
+		private void Start()
+		{
+			if (UserHandler.Instance.CurrentUser.isLocal || !GameServer.hasInstance)
+			{
+				ShowPlayers();
+				return;
+			}
+			GameServer.Instance.GetGroupsAndPlayers(delegate(ZalnenorStatusCode result, byte statusByte, List<Player> players, List<ProtoPlayerGroupRights> rights)
+			{
+				if (result != ZalnenorStatusCode.OK)
+				{
+					Debug.LogWarning("Player groups could not be loaded: " + result);
+					ShowPlayers();
+					return;
+				}
+				GameServer.Instance.UpdatePlayerProfiles(players, delegate(ZalnenorStatusCode profilesResult, List<Player> updatedPlayers)
+				{
+					PlayerGroupList.PopulateListStatic();
+					ShowPlayers();
+				});
+			});
+		}
+
 		/// <summary>
 		/// True while loading the players must be waited for.
 		/// </summary>
 		public bool MustWaitForPlayerLoad()
 		{
-			throw new NotImplementedException();
+			return loadingPlayers;
 		}
 
 		/// <summary>
-		/// Filters the listed players by the term and returns the number of matches.
+		/// Lists the players of the newly chosen group.
+		/// </summary>
+		public void PlayerGroupChanged(long groupID)
+		{
+			ShowPlayers();
+		}
+
+		private void ShowPlayers()
+		{
+			foreach (KeyValuePair<Player, GameObject> entry in entries)
+			{
+				Destroy(entry.Value);
+			}
+			entries.Clear();
+			foreach (Player player in UserHandler.Instance.CurrentUser.CurrentGroup.iterablePlayers)
+			{
+				if (player != null)
+				{
+					GameObject entry = Instantiate(playerEntryModel);
+					entry.name = player.playerName;
+					entry.transform.SetParent(playerList, false);
+					entry.GetComponentInChildren<TMP_Text>(true).text = player.playerName;
+					entries.Add(new KeyValuePair<Player, GameObject>(player, entry));
+				}
+			}
+			loadingPlayers = false;
+			UpdateSearchTerm(searchTerm, false);
+		}
+
+		/// <summary>
+		/// Shows the listed players whose cleaned name contains the term, whatever its case, and
+		/// returns the number of matches.
 		/// </summary>
 		public int UpdateSearchTerm(string term, bool userInitiated)
 		{
-			throw new NotImplementedException();
+			searchTerm = term;
+			int matches = 0;
+			foreach (KeyValuePair<Player, GameObject> entry in entries)
+			{
+				bool match = Player.CleanPlayerName(entry.Key.playerName).ToLowerInvariant().Contains(term.ToLowerInvariant());
+				entry.Value.SetActive(match);
+				if (match)
+				{
+					matches++;
+				}
+			}
+			return matches;
 		}
 	}
 }

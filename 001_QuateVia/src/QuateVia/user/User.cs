@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using QuateVia.player;
 using QuateVia.Protobuf.User;
@@ -51,7 +50,7 @@ namespace QuateVia.user
 		/// </summary>
 		public PlayerGroup LoadDefaultGroup()
 		{
-			throw new NotImplementedException();
+			return PlayerGroup.LoadPlayerGroup(PlayerGroup.DEFAULT_GROUP_ID) ?? new PlayerGroup(PlayerGroup.DEFAULT_GROUP_ID, Language.Get("playerGroups_defaultGroupName"));
 		}
 
 		/// <summary>
@@ -59,33 +58,62 @@ namespace QuateVia.user
 		/// </summary>
 		public PlayerGroup LoadArchivedGroup()
 		{
-			throw new NotImplementedException();
+			return PlayerGroup.LoadPlayerGroup(PlayerGroup.ARCHIVED_GROUP_ID) ?? new PlayerGroup(PlayerGroup.ARCHIVED_GROUP_ID, Language.Get("playerGroups_archivedGroupName"));
 		}
 
 		/// <summary>
-		/// Loads the group, or returns null when the user has no rights to it.
+		/// Loads the group, or returns null when the user has no rights to it. The default and
+		/// archived groups are always the user's.
 		/// </summary>
 		public PlayerGroup LoadPlayerGroup(long groupID)
 		{
-			throw new NotImplementedException();
+			if (groupID == PlayerGroup.DEFAULT_GROUP_ID)
+			{
+				return LoadDefaultGroup();
+			}
+			if (groupID == PlayerGroup.ARCHIVED_GROUP_ID)
+			{
+				return LoadArchivedGroup();
+			}
+			if (!playerGroupRights.Exists(rights => rights.groupID == groupID))
+			{
+				return null;
+			}
+			return PlayerGroup.LoadPlayerGroup(groupID);
 		}
 
 		/// <summary>
-		/// All the user's groups, the default and archived groups included.
+		/// All the user's groups, the default and archived groups included; a group the user has
+		/// rights to but that is not stored is left out.
 		/// </summary>
 		public List<PlayerGroup> GetAllPlayerGroups()
 		{
-			throw new NotImplementedException();
+			List<PlayerGroup> groups = new List<PlayerGroup> { LoadDefaultGroup(), LoadArchivedGroup() };
+			foreach (ProtoPlayerGroupRights rights in playerGroupRights)
+			{
+				if (!groups.Exists(group => group.groupID == rights.groupID))
+				{
+					PlayerGroup group = PlayerGroup.LoadPlayerGroup(rights.groupID);
+					if (group != null)
+					{
+						groups.Add(group);
+					}
+				}
+			}
+			return groups;
 		}
 
+		/// <summary>
+		/// Makes the default group the current group.
+		/// </summary>
 		public void ResetCurrentPlayerGroup()
 		{
-			throw new NotImplementedException();
+			CurrentGroup = LoadDefaultGroup();
 		}
 
 		public Player GetPlayer(long playerID)
 		{
-			throw new NotImplementedException();
+			return PlayerHandler.LoadPlayer(playerID);
 		}
 	}
 }
