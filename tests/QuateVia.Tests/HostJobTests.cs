@@ -49,7 +49,7 @@ namespace QuateVia.Tests
 		}
 
 		/// <summary>Runs host commands; each must have acted.</summary>
-		private static void Run(params string[] lines)
+		internal static void Run(params string[] lines)
 		{
 			foreach (string line in lines)
 			{
@@ -61,14 +61,14 @@ namespace QuateVia.Tests
 			}
 		}
 
-		private static GameObject Find(string path)
+		internal static GameObject Find(string path)
 		{
 			GameObject g = Commands.Find(path);
 			Assert.True(g != null, "no object " + path);
 			return g;
 		}
 
-		private static bool Shown(string path)
+		internal static bool Shown(string path)
 		{
 			GameObject g = Commands.Find(path);
 			return g != null && g.activeInHierarchy;

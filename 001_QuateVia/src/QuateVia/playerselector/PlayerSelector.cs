@@ -74,7 +74,10 @@ namespace QuateVia.playerselector
 				Destroy(entry.Value);
 			}
 			entries.Clear();
-			foreach (Player player in UserHandler.Instance.CurrentUser.CurrentGroup.iterablePlayers)
+			// The current group is read again, as saved by the scenes that change its players.
+			User user = UserHandler.Instance.CurrentUser;
+			user.CurrentGroup = user.LoadPlayerGroup(user.CurrentGroup.groupID) ?? user.CurrentGroup;
+			foreach (Player player in user.CurrentGroup.iterablePlayers)
 			{
 				if (player != null)
 				{
