@@ -92,6 +92,10 @@ namespace QuateVia.Tests
 			Assert.Empty(ListedPlayers());
 			Assert.True(Shown("Canvas/PlayerSearchField/exclamation"));
 			Assert.True(Find("Canvas/PlayerSearchField/inputField").GetComponent<Shake>().enabled);
+
+			Run("type Canvas/PlayerSearchField/inputField b", "click Canvas/PlayerList/Bertta");
+			Assert.Equal("Bertta", PlayerHandler.CurrentPlayer.playerName);
+			Assert.NotNull(PlayerHandler.CurrentPlayer.progress);
 		}
 
 		[Fact]

@@ -19,9 +19,9 @@ namespace QuateVia.player
 		private static DataStorage loadedFrom;
 
 		/// <summary>
-		/// The player who is playing, or null.
+		/// The player who is playing, or null; the player selector chooses the player.
 		/// </summary>
-		public static Player CurrentPlayer { get; private set; }
+		public static Player CurrentPlayer { get; internal set; }
 
 		/// <summary>
 		/// Loads the player from local storage, or returns null when it is not there.

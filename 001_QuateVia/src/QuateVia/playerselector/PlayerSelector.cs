@@ -5,6 +5,7 @@ using QuateVia.Protobuf.User;
 using QuateVia.user;
 using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace QuateVia.playerselector
 {
@@ -20,7 +21,8 @@ namespace QuateVia.playerselector
 		public Transform playerList;
 
 		/// <summary>
-		/// The inactive entry copied for each player, with the player's name in a text below it.
+		/// The inactive entry copied for each player: a button that chooses the player, with the
+		/// player's name in a text below it.
 		/// </summary>
 		public GameObject playerEntryModel;
 
@@ -85,11 +87,30 @@ namespace QuateVia.playerselector
 					entry.name = player.playerName;
 					entry.transform.SetParent(playerList, false);
 					entry.GetComponentInChildren<TMP_Text>(true).text = player.playerName;
+					Player chosen = player;
+					entry.GetComponent<Button>().onClick.AddListener(() => ChoosePlayer(chosen));
 					entries.Add(new KeyValuePair<Player, GameObject>(player, entry));
 				}
 			}
 			loadingPlayers = false;
 			UpdateSearchTerm(searchTerm, false);
+		}
+
+		/// <summary>
+		/// Makes the player the one who is playing, with their progress and overview loaded.
+		/// </summary>
+		private void ChoosePlayer(Player player)
+		{
+			if (player.progress == null)
+			{
+				player.LoadLocalPlayerProgress();
+			}
+			if (player.progressOverview == null)
+			{
+				player.LoadLocalProgressOverview();
+			}
+			PlayerHandler.CurrentPlayer = player;
+			Debug.Log("Player " + player.playerName + " chosen");
 		}
 
 		/// <summary>
