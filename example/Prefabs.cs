@@ -12,7 +12,7 @@ using static QuateVia.Host.Scenes;
 
 namespace QuateVia.Host
 {
-	public static class Prefabs
+	public static partial class Prefabs
 	{
 		public static void Register()
 		{
@@ -29,6 +29,11 @@ namespace QuateVia.Host
 			EngineHost.RegisterPrefab("ConfirmDialog", () => Dialog("ConfirmDialog"));
 			EngineHost.RegisterPrefab("ErrorDialog", () => Dialog("ErrorDialog"));
 			EngineHost.RegisterPrefab("ProgressDialogCanvas", ProgressDialog);
+			EngineHost.RegisterPrefab("SettingsMenu", SettingsMenu);
+			EngineHost.RegisterPrefab("PlayerSettingsMenu", () => PlayerSettingsMenu(false));
+			EngineHost.RegisterPrefab("PlayerCodeDialog", PlayerCodeDialog);
+			EngineHost.RegisterResource("ContentLanguages", ContentLanguages);
+			EngineHost.RegisterScene("PlayerSettingsEmbedded", EmbeddedPlayerSettings);
 		}
 
 		static Sprite Icon(string name)
@@ -46,7 +51,9 @@ namespace QuateVia.Host
 			menu.menuType = type;
 			Transform buttons = UI("buttons", menu.transform).transform;
 			Button("ResumeButton", buttons, menu.CloseAllMenus);
-			Button("SettingsButton", buttons);
+			MenuButton settings = Button("SettingsButton", buttons).gameObject.AddComponent<MenuButton>();
+			settings.menuName = "SettingsMenu";
+			settings.GetComponent<Button>().onClick.AddListener(settings.OnClick);
 			SoundMenuButton sound = Button("SoundButton", buttons).gameObject.AddComponent<SoundMenuButton>();
 			sound.GetComponent<Button>().onClick.AddListener(sound.OnClick);
 			ResolutionButton resolution = Button("ResolutionButton", buttons).gameObject.AddComponent<ResolutionButton>();

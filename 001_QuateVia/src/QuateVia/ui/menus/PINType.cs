@@ -5,8 +5,9 @@ namespace QuateVia.ui.menus
 	/// </summary>
 	public enum PINType
 	{
-		Digits,
-		Letters,
-		Pictures
+		/// <summary>
+		/// Each code is the 1-based number of a picture, 1 to 9.
+		/// </summary>
+		TYPE_DIGITS
 	}
 }

@@ -107,6 +107,7 @@ namespace QuateVia.ui.menus
             // Leaving the dialog wipes every entered slot and the picture layout, so a code is
             // never left behind for the next use.
             numAssigned = 0;
+            doneButton.interactable = true;
             foreach (var availableImage in availableImages)
             {
                 availableImage.sprite = null;
