@@ -20,7 +20,7 @@ using UnityEngine.UI;
 
 namespace QuateVia.Host
 {
-	public static class Scenes
+	public static partial class Scenes
 	{
 		/// <summary>A fresh engine with the host's scenes, prefabs and launch settings registered.</summary>
 		public static void Setup(HostOptions options)
@@ -39,6 +39,8 @@ namespace QuateVia.Host
 			EngineHost.RegisterScene("Boot", Boot);
 			EngineHost.RegisterScene(SceneName.PlayerSelector.ToString(), PlayerSelector);
 			EngineHost.RegisterScene("Test", Test);
+			EngineHost.RegisterScene("Digging", Digging);
+			EngineHost.RegisterScene("SaveGame", SaveGame);
 			Prefabs.Register();
 		}
 

@@ -53,13 +53,15 @@ public class GameWorldState : MonoBehaviour
 
 
     /// <summary>
-    /// File names include the active scene name, so each scene has its own pair of save files.
+    /// File names include the active scene name, so each scene has its own pair of save files. They
+    /// are kept in the folder "scenes" of the game's data folder.
     /// </summary>
     private void Awake()
     {
         _state.sceneName = SceneManager.GetActiveScene().name;
-        statusFile = new FileInfo(@"C:\MyTemp\devuser\temp\scenes\SavedScene_state_" + _state.sceneName + ".save");
-        contentFile = new FileInfo(@"C:\MyTemp\devuser\temp\scenes\SavedScene_content_" + _state.sceneName + ".save");
+        string folder = Path.Combine(QuateVia.LaunchConfig.Instance.DataFolder, "scenes");
+        statusFile = new FileInfo(Path.Combine(folder, "SavedScene_state_" + _state.sceneName + ".save"));
+        contentFile = new FileInfo(Path.Combine(folder, "SavedScene_content_" + _state.sceneName + ".save"));
     }
 
     //Run this method to start loading the saved state

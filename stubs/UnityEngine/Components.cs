@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: scene components (Camera, Canvas, CanvasGroup, renderers, audio)
-// and scene management. Written from the game's calls (gaps/unity_api.md), not from Unity's code.
+// animation (Animator, AnimationClip, AnimationEvent) and scene management. Written from the game's calls (gaps/unity_api.md), not from Unity's code.
 // Nothing is drawn or played: the components keep what they are told.
 using System.Collections.Generic;
 
@@ -50,6 +50,7 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		public int sortingOrder { get; set; }
+		public bool enabled { get; set; } = true;
 	}
 
 	public class SpriteRenderer : Renderer
@@ -57,16 +58,88 @@ namespace UnityEngine
 		public Color color { get; set; } = Color.white;
 	}
 
-	/// <summary>Records what it is told: playing, paused, its output group.</summary>
+	/// <summary>A named sound; nothing is loaded.</summary>
+	public class AudioClip : Object
+	{
+	}
+
+	/// <summary>Records what it is told: playing, paused, its output group, clip and loop, and the
+	/// clips played as one-shots (EngineHost.OneShots).</summary>
 	public class AudioSource : Behaviour
 	{
 		bool paused;
+		internal readonly List<AudioClip> oneShots = new List<AudioClip>();
 		public bool isPlaying { get; private set; }
 		public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
+		public AudioClip clip { get; set; }
+		public bool loop { get; set; }
+		public void PlayOneShot(AudioClip clip) => oneShots.Add(clip);
 		public void Play() { isPlaying = true; paused = false; }
 		public void Stop() { isPlaying = false; paused = false; }
 		public void Pause() { if (isPlaying) { isPlaying = false; paused = true; } }
 		public void UnPause() { if (paused) { isPlaying = true; paused = false; } }
+	}
+
+	/// <summary>An event of a clip: at its time the clip's animator calls the function, with the int
+	/// parameter when the function takes one, on every script of its object.</summary>
+	public class AnimationEvent
+	{
+		public float time;
+		public string functionName;
+		public int intParameter;
+	}
+
+	/// <summary>A clip of a given length with its events (made by EngineHost.CreateClip).</summary>
+	public class AnimationClip : Object
+	{
+		public float length { get; internal set; }
+		public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
+	}
+
+	/// <summary>Plays the state named by Play: the clip of that name among those the host gave it
+	/// (EngineHost.SetClips), looping, with its events sent each frame as time passes.</summary>
+	public class Animator : Behaviour
+	{
+		internal AnimationClip[] clips = new AnimationClip[0];
+		internal AnimationClip current;
+		internal float time;
+
+		public void Play(string stateName)
+		{
+			current = System.Array.Find(clips, c => c.name == stateName);
+			time = 0f;
+			if (current == null) Debug.LogWarning("Animator.GotoState: State could not be found: " + stateName);
+		}
+
+		internal void Tick(float dt)
+		{
+			if (current == null || current.length <= 0f) return;
+			float from = time;
+			time += dt;
+			Fire(from, System.Math.Min(time, current.length));
+			while (time >= current.length)
+			{
+				time -= current.length;
+				Fire(0f, time);
+			}
+		}
+
+		void Fire(float from, float to)
+		{
+			foreach (AnimationEvent e in current.events)
+			{
+				if (e.time < from || e.time >= to) continue;
+				foreach (Component c in go.comps.ToArray())
+				{
+					if (!(c is MonoBehaviour m) || !m.ActiveAndEnabled) continue;
+					var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+					var withInt = c.GetType().GetMethod(e.functionName, flags, null, new[] { typeof(int) }, null);
+					var plain = withInt ?? c.GetType().GetMethod(e.functionName, flags, null, System.Type.EmptyTypes, null);
+					try { plain?.Invoke(c, withInt != null ? new object[] { e.intParameter } : null); }
+					catch (System.Reflection.TargetInvocationException x) { Debug.LogException(x.InnerException ?? x); }
+				}
+			}
+		}
 	}
 }
 

@@ -562,6 +562,7 @@ namespace UnityEngine
 				if (Send(m, "Start") is IEnumerator e) StartCoroutine(m, e);
 			}
 			foreach (MonoBehaviour m in list) if (m.started && m.ActiveAndEnabled) Send(m, "Update");
+			foreach (Object o in new List<Object>(LiveObjects(typeof(Animator)))) if (((Animator)o).enabled) ((Animator)o).Tick(Time.deltaTime);
 			StepCoroutines(due);
 			foreach (MonoBehaviour m in list) if (m.started && m.ActiveAndEnabled) Send(m, "LateUpdate");
 			foreach (var p in pendingDestroys.ToArray())

@@ -164,6 +164,14 @@ namespace UnityEngine
 		/// dropped), as Unity's inspector can; Instantiate keeps it like other listeners bound to an object.</summary>
 		public static void AddVoidListener(Events.UnityEventBase target, Events.UnityAction call) => target.Add(call);
 		public static AudioMixerGroup CreateMixerGroup(AudioMixer mixer) => new AudioMixerGroup { mixer = mixer };
+		/// <summary>An animation clip as an asset holds it: name, length and events.</summary>
+		public static AnimationClip CreateClip(string name, float length, params AnimationEvent[] events) => new AnimationClip { name = name, length = length, events = events };
+		/// <summary>The clips of the animator's controller; each is the state of its name.</summary>
+		public static void SetClips(Animator animator, params AnimationClip[] clips) => animator.clips = clips;
+		/// <summary>The state the animator plays, or null.</summary>
+		public static string AnimatorState(Animator animator) => animator.current?.name;
+		/// <summary>The clips the source has played as one-shots, oldest first.</summary>
+		public static IList<AudioClip> OneShots(AudioSource source) => source.oneShots;
 
 		/// <summary>A user's click: presses an interactable Button or flips a Toggle; false if
 		/// there is nothing active and interactable to click.</summary>
@@ -171,7 +179,8 @@ namespace UnityEngine
 		{
 			if (!target || !target.activeInHierarchy) return false;
 			Button b = target.GetComponent<Button>();
-			if (b && b.IsActive() && b.IsInteractable()) { b.onClick.Invoke(); return true; }
+			// An exception in a listener is logged, as Unity's event system does, and the click counts.
+			if (b && b.IsActive() && b.IsInteractable()) { try { b.onClick.Invoke(); } catch (Exception e) { Debug.LogException(e); } return true; }
 			Toggle t = target.GetComponent<Toggle>();
 			if (t && t.IsActive() && t.IsInteractable()) { t.isOn = !t.isOn; return true; }
 			return false;

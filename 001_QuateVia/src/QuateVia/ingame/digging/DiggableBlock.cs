@@ -1,4 +1,4 @@
-using System;
+using UnityEngine;
 
 namespace QuateVia.ingame.digging
 {
@@ -8,16 +8,41 @@ namespace QuateVia.ingame.digging
 	/// </summary>
 	public class DiggableBlock : SpriteBlock
 	{
+		private Vector3 fullScale;
+
 		public bool IsDigged { get; set; }
 
 		public DigStep DiggingDirection { get; set; }
 
+		private void Awake()
+		{
+			fullScale = transform.localScale;
+		}
+
 		/// <summary>
-		/// 0 at the start of the digging, 1 at its end.
+		/// 0 at the start of the digging, 1 at its end. The block shrinks along the digging
+		/// direction and fades out as it goes; at 1 it is gone.
 		/// </summary>
 		public float DiggingProgress
 		{
-			set { throw new NotImplementedException(); }
+			set
+			{
+				float left = 1f - Mathf.Clamp01(value);
+				Vector3 scale = fullScale;
+				if (DiggingDirection == DigStep.Down)
+				{
+					scale.y *= left;
+				}
+				else
+				{
+					scale.x *= left;
+				}
+				transform.localScale = scale;
+				Color color = CurrentRenderer.color;
+				color.a = left;
+				CurrentRenderer.color = color;
+				CurrentRenderer.enabled = left > 0f;
+			}
 		}
 	}
 }

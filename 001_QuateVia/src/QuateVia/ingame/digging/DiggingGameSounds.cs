@@ -1,32 +1,62 @@
-using System;
 using System.Collections;
 using UnityEngine;
 
 namespace QuateVia.ingame.digging
 {
 	/// <summary>
-	/// Sounds of the digging game; the digging sounds last about the given duration.
+	/// Sounds of the digging game: one-shots (clank, footsteps) on one source, the digging sounds
+	/// looped on another for the given duration.
 	/// </summary>
 	public class DiggingGameSounds : MonoBehaviour
 	{
+		[SerializeField]
+		private AudioSource effectSource;
+
+		[SerializeField]
+		private AudioSource diggingSource;
+
+		[SerializeField]
+		private AudioClip clankSound;
+
+		[SerializeField]
+		private AudioClip dirtDiggingSound;
+
+		[SerializeField]
+		private AudioClip rockDiggingSound;
+
+		[SerializeField]
+		private AudioClip[] footstepSounds;
+
 		public void PlayClankSound()
 		{
-			throw new NotImplementedException();
+			effectSource.PlayOneShot(clankSound);
 		}
 
 		public IEnumerator PlayDirtDiggingSound(float duration)
 		{
-			throw new NotImplementedException();
+			return PlayDiggingSound(dirtDiggingSound, duration);
 		}
 
 		public IEnumerator PlayRockDiggingSound(float duration)
 		{
-			throw new NotImplementedException();
+			return PlayDiggingSound(rockDiggingSound, duration);
 		}
 
+		/// <summary>
+		/// The step id picks the sound, so the feet sound different.
+		/// </summary>
 		public void PlayFootstepSound(int stepId)
 		{
-			throw new NotImplementedException();
+			effectSource.PlayOneShot(footstepSounds[stepId % footstepSounds.Length]);
+		}
+
+		private IEnumerator PlayDiggingSound(AudioClip clip, float duration)
+		{
+			diggingSource.clip = clip;
+			diggingSource.loop = true;
+			diggingSource.Play();
+			yield return new WaitForSeconds(duration);
+			diggingSource.Stop();
 		}
 	}
 }

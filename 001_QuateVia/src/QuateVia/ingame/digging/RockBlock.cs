@@ -1,15 +1,13 @@
-using System;
-
 namespace QuateVia.ingame.digging
 {
 	/// <summary>
-	/// A rock, shown when the avatar hits it.
+	/// A rock, hidden in the ground until the avatar hits it.
 	/// </summary>
 	public class RockBlock : DiggableBlock
 	{
 		public bool IsVisible
 		{
-			set { throw new NotImplementedException(); }
+			set { CurrentRenderer.enabled = value; }
 		}
 	}
 }

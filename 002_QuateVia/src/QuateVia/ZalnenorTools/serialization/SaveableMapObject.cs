@@ -101,7 +101,7 @@ namespace QuateVia.ZalnenorTools.serialization
             }
             // The field is left unset when there are no saveable scripts, and loading treats a
             // missing field as nothing to restore.
-            if (ms.Length > 0)
+            if (scripts.Length > 0)
             {
                 data.additionalDataBytes = ms.ToArray();
             }
