@@ -20,7 +20,7 @@ using UnityEngine.UI;
 
 namespace QuateVia.Host
 {
-	public static class Scenes
+	public static partial class Scenes
 	{
 		/// <summary>A fresh engine with the host's scenes, prefabs and launch settings registered.</summary>
 		public static void Setup(HostOptions options)
@@ -42,6 +42,8 @@ namespace QuateVia.Host
 			// Scenes still without their objects: the player manager and the player creation scenes.
 			foreach (SceneName empty in new[] { SceneName.PlayerManager, SceneName.LootBoxScreen, SceneName.CardProjectUserRegistrationScreen })
 				EngineHost.RegisterScene(empty.ToString(), () => { });
+			EngineHost.RegisterScene("Digging", Digging);
+			EngineHost.RegisterScene("SaveGame", SaveGame);
 			Prefabs.Register();
 		}
 
