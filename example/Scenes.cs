@@ -20,7 +20,7 @@ using UnityEngine.UI;
 
 namespace QuateVia.Host
 {
-	public static class Scenes
+	public static partial class Scenes
 	{
 		/// <summary>A fresh engine with the host's scenes, prefabs and launch settings registered.</summary>
 		public static void Setup(HostOptions options)
@@ -39,6 +39,11 @@ namespace QuateVia.Host
 			EngineHost.RegisterScene("Boot", Boot);
 			EngineHost.RegisterScene(SceneName.PlayerSelector.ToString(), PlayerSelector);
 			EngineHost.RegisterScene("Test", Test);
+			EngineHost.RegisterScene("JoinDemo", JoinDemoScene);
+			EngineHost.RegisterScene("MinimalPairDemo", MinimalPairDemoScene);
+			EngineHost.RegisterScene("DialogueGame", DialogueGameScene);
+			// The map where a finished level lands; its level selector comes with the level lists.
+			EngineHost.RegisterScene(SceneName.GameMapScene.ToString(), () => { });
 			// Scenes still without their objects: the player manager and the player creation scenes.
 			foreach (SceneName empty in new[] { SceneName.PlayerManager, SceneName.LootBoxScreen, SceneName.CardProjectUserRegistrationScreen })
 				EngineHost.RegisterScene(empty.ToString(), () => { });

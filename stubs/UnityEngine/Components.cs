@@ -57,16 +57,27 @@ namespace UnityEngine
 		public Color color { get; set; } = Color.white;
 	}
 
-	/// <summary>Records what it is told: playing, paused, its output group.</summary>
+	/// <summary>A sound of a length; no samples are kept.</summary>
+	public sealed class AudioClip : Object
+	{
+		public float length { get; internal set; }
+		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
+			new AudioClip { objName = name, length = (float)lengthSamples / frequency };
+	}
+
+	/// <summary>Records what it is told: playing, paused, its output group. A clip plays for its
+	/// length in real time; without a clip it plays until stopped.</summary>
 	public class AudioSource : Behaviour
 	{
-		bool paused;
-		public bool isPlaying { get; private set; }
+		bool paused, playing;
+		float end, left;
+		public AudioClip clip { get; set; }
+		public bool isPlaying => playing && (clip == null || Time.realtimeSinceStartup < end);
 		public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
-		public void Play() { isPlaying = true; paused = false; }
-		public void Stop() { isPlaying = false; paused = false; }
-		public void Pause() { if (isPlaying) { isPlaying = false; paused = true; } }
-		public void UnPause() { if (paused) { isPlaying = true; paused = false; } }
+		public void Play() { playing = true; paused = false; end = Time.realtimeSinceStartup + (clip != null ? clip.length : 0f); }
+		public void Stop() { playing = false; paused = false; }
+		public void Pause() { if (isPlaying) { left = end - Time.realtimeSinceStartup; playing = false; paused = true; } }
+		public void UnPause() { if (paused) { end = Time.realtimeSinceStartup + left; playing = true; paused = false; } }
 	}
 }
 

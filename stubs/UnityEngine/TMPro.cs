@@ -18,6 +18,10 @@ namespace TMPro
 
 		public string text { get { return textValue; } set { textValue = value ?? ""; } }
 		public bool enableAutoSizing { get; set; }
+		public float fontSize { get; set; } = 36f;
+
+		/// <summary>Nothing is laid out: an auto-sized text keeps its font size.</summary>
+		public void ForceMeshUpdate() { }
 
 		/// <summary>One line of 36 units, plus 1.2 times that for each further line.</summary>
 		public float preferredHeight => textValue.Length == 0 ? 0f : 36f * (1f + 1.2f * (textValue.Split('\n').Length - 1));

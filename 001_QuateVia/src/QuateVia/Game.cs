@@ -129,6 +129,7 @@ namespace QuateVia
 			menus.AddComponent<Canvas>().worldCamera = guiCamera;
 			menus.AddComponent<MenuManager>();
 			CreatePersistentObject("Loom").AddComponent<Loom>();
+			gameObject.AddComponent<GameHandler>();
 
 			if (game.GameSettings.onlineSettings.useServers)
 				GameServer.CreateNewInstance(LaunchConfig.Instance);

@@ -1,4 +1,3 @@
-using System;
 using System.Collections;
 using UnityEngine;
 
@@ -22,15 +21,34 @@ namespace QuateVia.ingame
 
 		protected virtual void Start()
 		{
-			throw new NotImplementedException();
+			baseModule = GameModule.FindModule<BaseTrialGame>();
 		}
 
 		/// <summary>
-		/// Returns the object that is the correct next answer, or null.
+		/// Returns the object that is the correct next answer (or, with target unset, a wrong one),
+		/// or null; with testClickability only an object that can be clicked.
 		/// </summary>
 		public virtual BaseTrialObject GetTargetAnswerObject(bool target, bool testClickability)
 		{
-			throw new NotImplementedException();
+			foreach (BaseTrialObject trialObject in baseModule.trialItemFactory.activeTrialObjects)
+			{
+				UITrialObject uiObject = trialObject as UITrialObject;
+				bool clickable = uiObject == null || uiObject.selectable.IsInteractable();
+				if (trialObject.Item.target == target && (clickable || !testClickability))
+				{
+					return trialObject;
+				}
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// Called when the module has generated a trial: its items can be clicked.
+		/// </summary>
+		internal void TrialActive()
+		{
+			SetTrialItemsClickable(true);
+			trialEvents.OnTrialActive();
 		}
 
 		/// <summary>
@@ -39,17 +57,36 @@ namespace QuateVia.ingame
 		/// </summary>
 		public void EndTrial()
 		{
-			throw new NotImplementedException();
+			SetTrialItemsClickable(false);
+			StartCoroutine(EndTrialRoutine());
+		}
+
+		private IEnumerator EndTrialRoutine()
+		{
+			trialAnimPlaying = true;
+			yield return PlayTrialEndAnimationRoutine();
+			trialAnimPlaying = false;
+			baseModule.StartNextTrial();
 		}
 
 		public void SetTrialItemsClickable(bool clickable)
 		{
-			throw new NotImplementedException();
+			foreach (BaseTrialObject trialObject in baseModule.trialItemFactory.activeTrialObjects)
+			{
+				UITrialObject uiObject = trialObject as UITrialObject;
+				if (uiObject != null)
+				{
+					uiObject.selectable.interactable = clickable;
+				}
+			}
 		}
 
+		/// <summary>
+		/// Shows the correct items after a right answer, then removes the trial's objects.
+		/// </summary>
 		protected virtual IEnumerator PlayTrialEndAnimationRoutine()
 		{
-			throw new NotImplementedException();
+			yield return baseModule.HideTrialItemsAfterDelay(baseModule.trialResult != TrialResult.Wrong);
 		}
 	}
 }

@@ -11,5 +11,13 @@ namespace QuateVia.ingame
 		/// Raised each time a trial becomes active.
 		/// </summary>
 		public event Action TrialActiveEvent;
+
+		internal void OnTrialActive()
+		{
+			if (TrialActiveEvent != null)
+			{
+				TrialActiveEvent();
+			}
+		}
 	}
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using QuateVia.adaptation;
 using UnityEngine;
@@ -6,10 +5,16 @@ using UnityEngine;
 namespace QuateVia.ingame
 {
 	/// <summary>
-	/// Creates the trial objects of the active trial and keeps them until the trial is reset.
+	/// Creates the trial objects of the active trial, as children of its own object, and keeps them
+	/// until the trial is reset.
 	/// </summary>
 	public class TrialItemFactory : MonoBehaviour
 	{
+		/// <summary>
+		/// The object made for each item.
+		/// </summary>
+		public BaseTrialObject itemPrefab;
+
 		public List<BaseTrialObject> activeTrialObjects = new List<BaseTrialObject>();
 
 		/// <summary>
@@ -18,7 +23,13 @@ namespace QuateVia.ingame
 		/// </summary>
 		public BaseTrialObject CreateItem(TrialItem item)
 		{
-			throw new NotImplementedException();
+			BaseTrialObject trialObject = Instantiate(itemPrefab);
+			trialObject.transform.SetParent(transform, false);
+			trialObject.Item = item;
+			trialObject.text.text = item.RichText;
+			trialObject.SoundClip = item.FirstItemSound.GetRandomSound();
+			activeTrialObjects.Add(trialObject);
+			return trialObject;
 		}
 
 		/// <summary>
@@ -26,7 +37,11 @@ namespace QuateVia.ingame
 		/// </summary>
 		public void ResetTrialItems()
 		{
-			throw new NotImplementedException();
+			foreach (BaseTrialObject trialObject in activeTrialObjects)
+			{
+				Destroy(trialObject.gameObject);
+			}
+			activeTrialObjects.Clear();
 		}
 	}
 }

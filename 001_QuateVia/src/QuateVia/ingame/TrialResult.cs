@@ -7,5 +7,10 @@ namespace QuateVia.ingame
 	{
 		CorrectOnFirst,
 		Wrong,
+
+		/// <summary>
+		/// Answered correctly after a wrong answer in the same trial.
+		/// </summary>
+		CorrectOnRetry,
 	}
 }
