@@ -58,26 +58,31 @@ namespace UnityEngine
 		public Color color { get; set; } = Color.white;
 	}
 
-	/// <summary>A named sound; nothing is loaded.</summary>
-	public class AudioClip : Object
+	/// <summary>A sound of a length; no samples are kept.</summary>
+	public sealed class AudioClip : Object
 	{
+		public float length { get; internal set; }
+		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
+			new AudioClip { objName = name, length = (float)lengthSamples / frequency };
 	}
 
 	/// <summary>Records what it is told: playing, paused, its output group, clip and loop, and the
-	/// clips played as one-shots (EngineHost.OneShots).</summary>
+	/// clips played as one-shots (EngineHost.OneShots). A clip plays for its length in real time
+	/// unless it loops; without a clip it plays until stopped.</summary>
 	public class AudioSource : Behaviour
 	{
-		bool paused;
+		bool paused, playing;
+		float end, left;
 		internal readonly List<AudioClip> oneShots = new List<AudioClip>();
-		public bool isPlaying { get; private set; }
-		public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
 		public AudioClip clip { get; set; }
 		public bool loop { get; set; }
+		public bool isPlaying => playing && (clip == null || loop || Time.realtimeSinceStartup < end);
+		public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
 		public void PlayOneShot(AudioClip clip) => oneShots.Add(clip);
-		public void Play() { isPlaying = true; paused = false; }
-		public void Stop() { isPlaying = false; paused = false; }
-		public void Pause() { if (isPlaying) { isPlaying = false; paused = true; } }
-		public void UnPause() { if (paused) { isPlaying = true; paused = false; } }
+		public void Play() { playing = true; paused = false; end = Time.realtimeSinceStartup + (clip != null ? clip.length : 0f); }
+		public void Stop() { playing = false; paused = false; }
+		public void Pause() { if (isPlaying) { left = end - Time.realtimeSinceStartup; playing = false; paused = true; } }
+		public void UnPause() { if (paused) { end = Time.realtimeSinceStartup + left; playing = true; paused = false; } }
 	}
 
 	/// <summary>An event of a clip: at its time the clip's animator calls the function, with the int
