@@ -1,3 +1,8 @@
+using System.Collections.Generic;
+using QuateVia.game;
+using QuateVia.levels;
+using QuateVia.player;
+
 namespace QuateVia.levelselector
 {
 	/// <summary>
@@ -6,8 +11,26 @@ namespace QuateVia.levelselector
 	public abstract class BaseLevelSelector : GameModule
 	{
 		/// <summary>
-		/// Rebuilds the levels offered next, for example after the reading level changed.
+		/// How many levels the selector offers at a time.
 		/// </summary>
-		public abstract void RecreateNextPlayLevels();
+		public int nextLevelCount = 3;
+
+		/// <summary>
+		/// The levels offered to the current player, the one to play next first.
+		/// </summary>
+		public List<GameLevel> nextPlayLevels = new List<GameLevel>();
+
+		/// <summary>
+		/// Rebuilds the levels offered next, for example after the reading level changed: asks the
+		/// edition's level chooser again for the current player. Without a player or a chooser
+		/// none are offered.
+		/// </summary>
+		public virtual void RecreateNextPlayLevels()
+		{
+			Player player = PlayerHandler.CurrentPlayer;
+			nextPlayLevels = player != null && GameSettings.levelSelection.levelChooser != null
+				? GameSettings.levelSelection.levelChooser.GetNextLevels(player, nextLevelCount)
+				: new List<GameLevel>();
+		}
 	}
 }

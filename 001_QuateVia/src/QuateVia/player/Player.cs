@@ -139,7 +139,7 @@ namespace QuateVia.player
 			{
 				progress.Deserialize(FileOperations.ReadBinaryFileBytesAuto(file));
 			}
-			playedLevels = new PlayedLevels();
+			playedLevels = new PlayedLevels(progress);
 		}
 
 		public void LoadLocalAnalysisData()

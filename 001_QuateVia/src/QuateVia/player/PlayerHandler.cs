@@ -21,7 +21,7 @@ namespace QuateVia.player
 		/// <summary>
 		/// The player who is playing, or null.
 		/// </summary>
-		public static Player CurrentPlayer { get; private set; }
+		public static Player CurrentPlayer { get; set; }
 
 		/// <summary>
 		/// Loads the player from local storage, or returns null when it is not there.

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using ProtoBuf;
+using QuateVia.adaptation;
 using QuateVia.files;
 using QuateVia.Protobuf.Logging;
 
@@ -25,7 +26,8 @@ namespace QuateVia.player
 		}
 
 		/// <summary>
-		/// Writes a finished level's log among those not yet sent.
+		/// Writes a finished level's log among those not yet sent, and records the level's play and
+		/// the knowledge of its answers in the player's progress.
 		/// </summary>
 		public void SaveMiniLog(ProtoMiniLog log)
 		{
@@ -35,6 +37,48 @@ namespace QuateVia.player
 				DirectoryInfo dir = DataStorage.Instance.GetPlayerGameDir(player.playerID, UNSYNCHED_DIR);
 				FileOperations.WriteBinaryFileAuto(stream.ToArray(), new FileInfo(Path.Combine(dir.FullName, DateTime.UtcNow.Ticks + ".minilog")));
 			}
+			if (player.progress == null)
+			{
+				player.LoadLocalPlayerProgress();
+			}
+			player.playedLevels.AddLevelLog(log);
+			PlayerKnowledge.AddLevelLog(player, log);
+		}
+
+		/// <summary>
+		/// The player's log files, sent or not, newest first.
+		/// </summary>
+		private List<FileInfo> GetMiniLogFiles()
+		{
+			List<FileInfo> files = new List<FileInfo>(DataStorage.Instance.GetPlayerGameDir(player.playerID, UNSYNCHED_DIR).GetFiles("*.minilog"));
+			files.AddRange(DataStorage.Instance.GetPlayerGameDir(player.playerID, SYNCHED_DIR).GetFiles("*.minilog"));
+			files.Sort((a, b) => string.CompareOrdinal(b.Name.PadLeft(30), a.Name.PadLeft(30)));
+			return files;
+		}
+
+		/// <summary>
+		/// Reads all the player's logs, sent or not, newest first.
+		/// </summary>
+		public List<ProtoMiniLog> ReadMiniLogs()
+		{
+			List<ProtoMiniLog> logs = new List<ProtoMiniLog>();
+			foreach (FileInfo file in GetMiniLogFiles())
+			{
+				using (MemoryStream stream = new MemoryStream(FileOperations.ReadBinaryFileBytesAuto(file)))
+				{
+					logs.Add(Serializer.Deserialize<ProtoMiniLog>(stream));
+				}
+			}
+			return logs;
+		}
+
+		/// <summary>
+		/// The name of the player's newest log file, or null when there is none.
+		/// </summary>
+		public string GetNewestMiniLogName()
+		{
+			List<FileInfo> files = GetMiniLogFiles();
+			return files.Count > 0 ? files[0].Name : null;
 		}
 
 		/// <summary>

@@ -76,12 +76,43 @@ namespace QuateVia.player
 		/// </summary>
 		public bool CheckAdaptationTriggers(string[] triggerNames)
 		{
-			throw new NotImplementedException();
+			List<string> enabled = GetSetting<List<string>>(ProgressID.adaptationTriggers, null);
+			foreach (string name in triggerNames)
+			{
+				if (enabled == null || !enabled.Contains(name))
+				{
+					return false;
+				}
+			}
+			return true;
 		}
 
+		/// <summary>
+		/// Records the adaptation trigger as active.
+		/// </summary>
+		public void EnableAdaptationTrigger(string triggerName)
+		{
+			AddRangeToList(ProgressID.adaptationTriggers, new[] { triggerName });
+		}
+
+		/// <summary>
+		/// Turns the content kind on or off as an adaptation dimension; all are on at first.
+		/// </summary>
 		public void SetDimensionOn(ContentType contentType, bool on)
 		{
-			throw new NotImplementedException();
+			List<ContentType> off = GetSetting(ProgressID.dimensionsOff, new List<ContentType>());
+			off.Remove(contentType);
+			if (!on)
+			{
+				off.Add(contentType);
+			}
+			SetSetting(ProgressID.dimensionsOff, off);
+		}
+
+		public bool IsDimensionOn(ContentType contentType)
+		{
+			List<ContentType> off = GetSetting<List<ContentType>>(ProgressID.dimensionsOff, null);
+			return off == null || !off.Contains(contentType);
 		}
 
 		/// <summary>

@@ -11,6 +11,11 @@ namespace QuateVia.player
 		letterCase,
 		readingLevelSetting,
 		LevelSelectorShouldResetLevels,
-		FreestyleFormingProgress
+		FreestyleFormingProgress,
+		playedLevels,
+		passedLevels,
+		itemKnowledge,
+		adaptationTriggers,
+		dimensionsOff
 	}
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using QuateVia.files;
+using QuateVia.player.stats;
 
 namespace QuateVia.player
 {
@@ -83,6 +84,23 @@ namespace QuateVia.player
 				return value;
 			}
 			return defaultValue;
+		}
+
+		/// <summary>
+		/// Stores the graph under the key, serialized, as a string.
+		/// </summary>
+		public void SetGraph(string key, GraphData graph)
+		{
+			SetString(key, Convert.ToBase64String(graph.Serialize()));
+		}
+
+		/// <summary>
+		/// The graph stored under the key, or null.
+		/// </summary>
+		public GraphData GetGraph(string key)
+		{
+			string stored = GetString(key, null);
+			return stored == null ? null : GraphData.Deserialize(Convert.FromBase64String(stored));
 		}
 
 		public byte[] Serialize()

@@ -23,6 +23,12 @@ namespace QuateVia.Protobuf.Logging
 		[ProtoMember(3)]
 		public float trialSelectableTime;
 
+		/// <summary>
+		/// The text of the item the player chose; null when the answer was no item.
+		/// </summary>
+		[ProtoMember(4)]
+		public string answer;
+
 		public ProtoMiniLogTrial()
 		{
 		}

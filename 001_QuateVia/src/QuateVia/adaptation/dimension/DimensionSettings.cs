@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using QuateVia.levels;
+using QuateVia.player;
 
 namespace QuateVia.adaptation.dimension
 {
@@ -39,6 +41,20 @@ namespace QuateVia.adaptation.dimension
 		public void AddDimensionLimit(DimensionLimit limit)
 		{
 			limits.Add(limit);
+		}
+
+		/// <summary>
+		/// Checks the triggers against the player's progress, in the order they were added, and
+		/// enables each one that is reached (see DimensionTrigger.Check); for the trial games to
+		/// call at a level's end. The listeners act on PlayerHandler.CurrentPlayer.
+		/// </summary>
+		public void CheckDimensionTriggers(Player player)
+		{
+			GameLevels levels = GameLevels.ForPlayer(player);
+			foreach (DimensionTrigger trigger in triggers)
+			{
+				trigger.Check(player, levels);
+			}
 		}
 	}
 }

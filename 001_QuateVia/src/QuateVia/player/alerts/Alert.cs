@@ -9,7 +9,7 @@ namespace QuateVia.player.alerts
 	{
 		public PlayerAlertLevel AlertLevel { get; set; }
 
-		public DateTime Timestamp { get; set; }
+		public DateTime Timestamp { get; set; } = DateTime.UtcNow;
 
 		/// <summary>
 		/// Custom alerts are shown with their own row prefab instead of a text row.

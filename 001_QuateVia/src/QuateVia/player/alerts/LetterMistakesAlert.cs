@@ -1,9 +1,10 @@
 namespace QuateVia.player.alerts
 {
 	/// <summary>
-	/// The custom alert of LetterMistakeAlertProcessor, shown with its own row prefab.
+	/// The custom alert of LetterMistakeAlertProcessor, shown with its own row prefab;
+	/// AdditionalInfo holds the letters, separated by spaces.
 	/// </summary>
-	public class LetterMistakesAlert : Alert
+	public class LetterMistakesAlert : DetailedAlert
 	{
 		public override bool IsCustomAlert
 		{

@@ -23,6 +23,18 @@ namespace QuateVia.player.alerts
 			alerts[key] = alert;
 		}
 
+		/// <summary>
+		/// Sets a DetailedAlert of the level under the key, or removes the key's alert for NoAlert.
+		/// </summary>
+		public void SetAlert(string key, PlayerAlertLevel level, string additionalInfo, DateTime timestamp)
+		{
+			alerts.Remove(key);
+			if (level != PlayerAlertLevel.NoAlert)
+			{
+				alerts[key] = new DetailedAlert { AlertLevel = level, AdditionalInfo = additionalInfo, Timestamp = timestamp };
+			}
+		}
+
 		public void RemoveAlert(string key)
 		{
 			alerts.Remove(key);
@@ -51,9 +63,12 @@ namespace QuateVia.player.alerts
 			alerts.Clear();
 		}
 
+		/// <summary>
+		/// The localized rule of the key's alert, with the time of the data it was found in.
+		/// </summary>
 		public static string GetAlertTooltip(string key, Alert alert)
 		{
-			throw new NotImplementedException();
+			return string.Format(Language.Get("playerManager_alertTooltip_" + key), alert.Timestamp.ToLocalTime());
 		}
 	}
 }

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using QuateVia.player.alerts;
+using QuateVia.game;
 using QuateVia.Protobuf.Logging;
+using UnityEngine;
 
 namespace QuateVia.player.stats
 {
@@ -10,6 +12,11 @@ namespace QuateVia.player.stats
 	/// </summary>
 	public abstract class DefaultPlayerStatsProvider : IPlayerStatsProvider
 	{
+		/// <summary>
+		/// The overview key of the newest log file of the last processing.
+		/// </summary>
+		private const string PROCESSED_LOG_KEY = "statsNewestLog";
+
 		public bool showCorrectPercentageSorting { get; set; }
 
 		/// <summary>
@@ -33,9 +40,35 @@ namespace QuateVia.player.stats
 			return true;
 		}
 
+		/// <summary>
+		/// Runs the edition's PlayerDataProcessor on the player when forced, when the stored stats
+		/// are of another version, or when the player has a log newer than the last run; then
+		/// saves the overview and calls back, with false when the processing failed.
+		/// </summary>
 		public void UpdatePlayerStatsIfRequired(Player player, Action<bool> callback, bool forceUpdate)
 		{
-			throw new NotImplementedException();
+			bool success = true;
+			try
+			{
+				if (player.progressOverview == null || player.Alerts == null)
+				{
+					player.LoadLocalProgressOverview();
+				}
+				string newestLog = player.MiniLogs.GetNewestMiniLogName();
+				if (forceUpdate || player.progressOverview.PlayerStatsVersion != CurrentStatsVersion
+					|| newestLog != player.progressOverview.GetString(PROCESSED_LOG_KEY, null))
+				{
+					GameSettings.PlayerDataProcessor.ProcessPlayer(player);
+					player.progressOverview.SetString(PROCESSED_LOG_KEY, newestLog);
+					player.UpdateProgressOverview();
+				}
+			}
+			catch (Exception e)
+			{
+				Debug.LogException(e);
+				success = false;
+			}
+			callback(success);
 		}
 
 		/// <summary>
