@@ -32,9 +32,13 @@ namespace QuateVia.player
 		/// </summary>
 		public void ProcessPlayer(Player player)
 		{
-			if (player.progressOverview == null || player.Alerts == null)
+			if (player.progressOverview == null)
 			{
 				player.LoadLocalProgressOverview();
+			}
+			else if (player.Alerts == null)
+			{
+				player.LoadAlerts();
 			}
 			List<ProtoMiniLog> logs = player.MiniLogs.ReadMiniLogs();
 			ProgressOverview overview = player.progressOverview;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using ProtoBuf;
 using QuateVia.adaptation;
 using QuateVia.files;
@@ -57,7 +58,7 @@ namespace QuateVia.player
 		}
 
 		/// <summary>
-		/// Reads all the player's logs, sent or not, newest first.
+		/// Reads all the player's logs, sent or not, the latest ended first.
 		/// </summary>
 		public List<ProtoMiniLog> ReadMiniLogs()
 		{
@@ -69,7 +70,7 @@ namespace QuateVia.player
 					logs.Add(Serializer.Deserialize<ProtoMiniLog>(stream));
 				}
 			}
-			return logs;
+			return logs.OrderByDescending(log => log.timestamp).ToList();
 		}
 
 		/// <summary>

@@ -69,7 +69,7 @@ namespace QuateVia.player.alerts
 			{
 				string form = upper ? letter.ToUpperInvariant() : letter.ToLowerInvariant();
 				int[] count = counts[form];
-				if (count[0] >= MIN_SAMPLES && count[1] >= MISTAKE_RATIO * count[0])
+				if (count[0] >= MIN_SAMPLES && (float)count[1] / count[0] >= MISTAKE_RATIO)
 				{
 					mistakes.Add(form);
 				}

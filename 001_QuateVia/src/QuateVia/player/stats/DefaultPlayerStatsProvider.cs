@@ -50,9 +50,13 @@ namespace QuateVia.player.stats
 			bool success = true;
 			try
 			{
-				if (player.progressOverview == null || player.Alerts == null)
+				if (player.progressOverview == null)
 				{
 					player.LoadLocalProgressOverview();
+				}
+				else if (player.Alerts == null)
+				{
+					player.LoadAlerts();
 				}
 				string newestLog = player.MiniLogs.GetNewestMiniLogName();
 				if (forceUpdate || player.progressOverview.PlayerStatsVersion != CurrentStatsVersion
