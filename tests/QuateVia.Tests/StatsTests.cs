@@ -38,6 +38,7 @@ namespace QuateVia.Tests
 
 		public void Dispose()
 		{
+			PlayerDataSaver.Instance.SaveToDisk();
 			PlayerHandler.CurrentPlayer = null;
 			EngineHost.Reset();
 			EngineHost.LogWriter = Console.Error;
