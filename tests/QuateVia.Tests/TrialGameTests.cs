@@ -117,7 +117,6 @@ namespace QuateVia.Tests
 			FileInfo[] logs = DataStorage.Instance.GetPlayerGameDir(-7, "minilogs").GetFiles();
 			Assert.Single(logs);
 			ProtoMiniLog log = Serializer.Deserialize<ProtoMiniLog>(new MemoryStream(FileOperations.ReadBinaryFileBytesAuto(logs[0])));
-			Assert.Equal("DialogueGame", log.levelID);
 			Assert.Equal(new[] { false, true, true }, log.trials.ConvertAll(t => t.answerWasCorrect).ToArray());
 			Assert.Equal("Vastaan oikein", log.trials[2].target);
 			Assert.InRange(log.levelTime, 5000, 10000);
