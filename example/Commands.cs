@@ -233,7 +233,7 @@ namespace QuateVia.Host
 				case Toggle x: return "toggle " + (x.isOn ? "on" : "off") + (x.IsInteractable() ? "" : ", not interactable");
 				case Slider x: return "slider " + F(x.value) + " (" + F(x.minValue) + ".." + F(x.maxValue) + ")" + (x.IsInteractable() ? "" : ", not interactable");
 				case TMP_InputField x: return "input \"" + x.text + "\"" + (x.contentType == TMP_InputField.ContentType.Password ? ", password" : "") + (x.IsInteractable() ? "" : ", not interactable");
-				case TMP_Dropdown x: return "dropdown " + x.value;
+				case TMP_Dropdown x: return "dropdown " + x.value + (x.IsInteractable() ? "" : ", not interactable");
 				case TMP_Text x: return "text \"" + x.text.Replace("\n", "\\n") + "\"" + (x.color.a < 1f ? ", alpha " + F(x.color.a) : "");
 				case RawImage x: return "raw image " + (x.texture ? x.texture.width + "x" + x.texture.height : "empty")
 					+ ", size " + F(x.rectTransform().sizeDelta.x) + "x" + F(x.rectTransform().sizeDelta.y) + ", scale " + F(x.transform.localScale.x);

@@ -34,6 +34,7 @@ namespace QuateVia.Host
 			EngineHost.RegisterPrefab("PlayerCodeDialog", PlayerCodeDialog);
 			EngineHost.RegisterResource("ContentLanguages", ContentLanguages);
 			EngineHost.RegisterScene("PlayerSettingsEmbedded", EmbeddedPlayerSettings);
+			EngineHost.RegisterScene("LevelSelector", LevelSelector);
 		}
 
 		static Sprite Icon(string name)

@@ -32,7 +32,7 @@ namespace QuateVia.Tests
 		}
 
 		/// <summary>Starts the edition with player Anna (-1), chooses her and opens the settings menu.</summary>
-		private void OpenSettings(string edition)
+		private void OpenSettings(string edition, bool inLevelSelector = false)
 		{
 			if (Reread(edition) == null)
 			{
@@ -42,8 +42,8 @@ namespace QuateVia.Tests
 				all.AddPlayer(anna);
 				all.SaveToFile();
 			}
-			Run("scene PlayerSelector", "click Canvas/PlayerList/Anna", "scene Test", "click Canvas/LevelSelectorPauseMenuButton",
-				"click Menus/LevelSelectorPauseMenu/buttons/SettingsButton");
+			Run("scene PlayerSelector", "click Canvas/PlayerList/Anna", inLevelSelector ? "scene LevelSelector" : "scene Test",
+				inLevelSelector ? "click Canvas/PauseButton" : "click Canvas/LevelSelectorPauseMenuButton", "click Menus/LevelSelectorPauseMenu/buttons/SettingsButton");
 		}
 
 		/// <summary>Starts the edition anew; Anna as read from the disk, or null.</summary>
@@ -74,11 +74,12 @@ namespace QuateVia.Tests
 			Assert.Equal(ItemCase.Lower, PlayerHandler.CurrentPlayer.progress.GetLetterCase());
 			Assert.False(Shown(Menu + "readingLevelSettings") || Shown(Menu + "pinButton") || Shown(Menu + "immigrantLangSettings"));
 
-			OpenSettings("Card");
+			OpenSettings("Card", true);
 			Run("click Menus/SettingsMenu/playerSettingsButton");
 			Assert.False(Shown(Menu + "lettercaseSettings"));
 			Assert.Equal(new[] { "Automatic", "Letters", "Words", "Sound lengths", "Fluent reading" }, Dropdown("readingLevel").options.Select(o => o.text));
 			Run("choose " + Menu + "readingLevelSettings/readingLevelDropdown 3");
+			Assert.StartsWith("AuditoryDuration:", Find("LevelSelector").GetComponent<LevelSelectorModule>().nextPlayLevels[1].levelID);
 			Player read = PlayerHandler.LoadPlayer(-1);
 			read.LoadLocalPlayerProgress();
 			Assert.Equal(ReadingLevelSetting.AuditoryDuration, read.progress.GetReadingLevelSetting());
@@ -96,9 +97,10 @@ namespace QuateVia.Tests
 			read.LoadLocalProgressOverview(false);
 			Assert.Equal("so", read.ImmigrantContentLanguage);
 			Assert.Equal("so", read.progressOverview.GetString("immigrantContentLang", null));
-			OpenSettings("MorningCircle");
+			OpenSettings("MorningCircle", true);
 			Run("click Menus/SettingsMenu/playerSettingsButton");
 			Assert.Equal(5, Dropdown("immigrantLang").value);
+			Assert.False(Dropdown("immigrantLang").interactable);
 		}
 
 		[Fact]
