@@ -130,7 +130,11 @@ namespace QuateVia
 			CreatePersistentObject("Loom").AddComponent<Loom>();
 
 			if (game.GameSettings.onlineSettings.useServers)
+			{
 				GameServer.CreateNewInstance(LaunchConfig.Instance);
+				AuthServer.CreateNewInstance(LaunchConfig.Instance);
+				LogServer.CreateNewInstance(LaunchConfig.Instance);
+			}
 
 			ActivateModule(SceneName.PlayerSelector);
 		}

@@ -27,6 +27,19 @@ namespace QuateVia.connection
 			lastAuthSuccessTime = DateTime.UtcNow;
 		}
 
+		/// <summary>
+		/// Replaces the shared instance as GameServer.CreateNewInstance does.
+		/// </summary>
+		public static void CreateNewInstance(LaunchConfig config)
+		{
+			if (instance != null)
+				instance.ShutDownAndWaitToFinish();
+			instance = new AuthServer();
+			instance.config = config;
+			instance.serverSettings = config.AuthServerSettings;
+			SetupConnection(instance);
+		}
+
 		public override void ShutDown()
 		{
 			instance = null;

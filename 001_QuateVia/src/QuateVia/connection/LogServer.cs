@@ -12,6 +12,19 @@ namespace QuateVia.connection
 		/// </summary>
 		public static bool InstanceProcessing { get { return instance != null && instance.IsProcessing; } }
 
+		/// <summary>
+		/// Replaces the shared instance as GameServer.CreateNewInstance does; the logs go to the game server.
+		/// </summary>
+		public static void CreateNewInstance(LaunchConfig config)
+		{
+			if (instance != null)
+				instance.ShutDownAndWaitToFinish();
+			instance = new LogServer();
+			instance.config = config;
+			instance.serverSettings = config.GameServerSettings;
+			SetupConnection(instance);
+		}
+
 		public override void ShutDown()
 		{
 			instance = null;
