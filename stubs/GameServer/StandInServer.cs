@@ -293,8 +293,8 @@ namespace QuateVia.GameServerStandIn
 					List<Group> targets = ReadIDs(request, request.GetNextParameter<byte>()).Select(id => FindGroup(account, id)).ToList();
 					if (targets.Contains(null))
 						return Reply(ZalnenorStatusCode.InsufficientRights);
-					if (targets.Count == 0)
-						targets.Add(account.defaultGroup);
+					// The default group holds all of the account's players.
+					targets.Add(account.defaultGroup);
 					nextPlayerID++;
 					player.modified = Now();
 					players[player.id] = player;
