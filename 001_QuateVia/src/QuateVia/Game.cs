@@ -132,7 +132,11 @@ namespace QuateVia
 			gameObject.AddComponent<GameHandler>();
 
 			if (game.GameSettings.onlineSettings.useServers)
+			{
 				GameServer.CreateNewInstance(LaunchConfig.Instance);
+				AuthServer.CreateNewInstance(LaunchConfig.Instance);
+				LogServer.CreateNewInstance(LaunchConfig.Instance);
+			}
 
 			ActivateModule(SceneName.PlayerSelector);
 		}
