@@ -1,5 +1,6 @@
 // The host's command language (scene, click, toggle, type, choose, key, wait, show): each command
-// acts as a user would, then runs at least one frame so the game reacts. Written for this project.
+// acts as a user would, then runs at least one frame so the game reacts, and more while the game's
+// server calls are under way. Written for this project.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -47,6 +48,7 @@ namespace QuateVia.Host
 					case "wait":
 						float s = float.Parse(rest, CultureInfo.InvariantCulture);
 						EngineHost.RunSeconds(s);
+						AwaitServers();
 						Say("waited " + s.ToString(CultureInfo.InvariantCulture) + " s");
 						Report();
 						return true;
@@ -56,9 +58,25 @@ namespace QuateVia.Host
 			catch (FormatException e) { Say("bad argument: " + e.Message); return true; }
 			catch (ArgumentException e) { Say("bad argument: " + e.Message); return true; }
 			EngineHost.Step();
+			AwaitServers();
 			Report();
 			return true;
 		}
+
+		/// <summary>While the game's server connections are busy, lets real time pass, then runs a
+		/// frame so that their replies reach the game, and one more for what they changed.</summary>
+		public static void AwaitServers()
+		{
+			int round = 0;
+			for (; round < 100 && ServersBusy(); round++)
+			{
+				while (ServersBusy()) System.Threading.Thread.Sleep(5);
+				EngineHost.Step();
+			}
+			if (round > 0) EngineHost.Step();
+		}
+
+		static bool ServersBusy() => connection.GameServer.InstanceProcessing || connection.AuthServer.InstanceProcessing || connection.LogServer.InstanceProcessing;
 
 		static void Say(string text) => Output.WriteLine(text);
 

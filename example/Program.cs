@@ -94,6 +94,7 @@ namespace QuateVia.Host
 			Scenes.Setup(options);
 			EngineHost.LogWriter = new LogWriter(Console.Out);
 			Scenes.Start();
+			Commands.AwaitServers();
 			if (LaunchConfig.Instance != null)
 				Console.Out.WriteLine("started edition " + LaunchConfig.Instance.gameID + ", data folder " + LaunchConfig.Instance.DataFolder);
 			Commands.Report();

@@ -9,9 +9,12 @@ using QuateVia.files;
 using QuateVia.GameServerStandIn;
 using QuateVia.Host;
 using QuateVia.player;
+using QuateVia.playerselector;
 using QuateVia.Protobuf.User;
 using QuateVia.user;
 using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 using Code = QuateVia.connection.ZalnenorStatusCode;
 
@@ -76,6 +79,23 @@ namespace QuateVia.Tests
 			Assert.Equal(Code.OK, r[0]);
 			Assert.Equal(Code.OK, Call(done => gs.GetGroupsAndPlayers((s, b, players, rights) => done(s)))[0]);
 			return PlayerHandler.LoadPlayer((long)r[1]);
+		}
+
+		[Fact]
+		public void ASignedInUsersSelectorListsThePlayersFromTheServerAndThePlayerManagerButtonWaitsForThem()
+		{
+			Start();
+			Register("Aino");
+			Register("Eero");
+			SceneManager.LoadScene("PlayerSelector");
+			EngineHost.RunFrames(1);
+			Assert.True(GameModule.FindModule<PlayerSelector>().MustWaitForPlayerLoad());
+			Assert.False(HostJobTests.Find("Canvas/PlayerManagerButton").GetComponent<Button>().interactable);
+			Commands.AwaitServers();
+			Assert.Equal(2, GameModule.FindModule<PlayerSelector>().UpdateSearchTerm("", false));
+			Assert.NotNull(Commands.Find("Canvas/PlayerList/Eero"));
+			Assert.True(HostJobTests.Find("Canvas/PlayerManagerButton").GetComponent<Button>().interactable);
+			Assert.Equal("anna", HostJobTests.Find("Canvas/LoggedUserName/userName").GetComponent<TMPro.TMP_Text>().text);
 		}
 
 		[Fact]
