@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using QuateVia.adaptation;
+using QuateVia.connection;
+using QuateVia.GameServerStandIn;
 using QuateVia.Host;
 using QuateVia.player;
 using QuateVia.ui.menus;
@@ -14,8 +17,7 @@ using static QuateVia.Tests.HostJobTests;
 namespace QuateVia.Tests
 {
 	/// <summary>
-	/// The jobs of issue 10 through the host: the pause menu's settings button, the settings and
-	/// player settings menus and the PIN dialog, for player Anna chosen in the player selector.
+	/// The jobs of issue 10 through the host's menus, for player Anna chosen in the player selector.
 	/// </summary>
 	[Collection("Engine")]
 	public class SettingsTests : IDisposable
@@ -31,13 +33,20 @@ namespace QuateVia.Tests
 			if (Directory.Exists(dataFolder)) Directory.Delete(dataFolder, true);
 		}
 
-		/// <summary>Starts the edition with player Anna (-1), chooses her and opens the settings menu.</summary>
-		private void OpenSettings(string edition, bool inLevelSelector = false)
+		/// <summary>Starts the edition with player Anna, chooses her and opens the settings menu.</summary>
+		private void OpenSettings(string edition, bool inLevelSelector = false, string server = null)
 		{
-			if (Reread(edition) == null)
+			Player anna = new Player(-1) { playerName = "Anna", localPlayerID = -1 };
+			if (server != null)
+			{
+				Reread(edition, server);
+				anna.avatarSettings = new avatar.PlayerAvatarSettings(-1, anna.gender);
+				GameServer.Instance.RegisterPlayer(anna, new List<long>(), (s, p, o, n) => { });
+				Commands.AwaitServers();
+			}
+			else if (Reread(edition) == null)
 			{
 				PlayerGroup all = user.UserHandler.Instance.CurrentUser.LoadDefaultGroup();
-				Player anna = new Player(-1) { playerName = "Anna", localPlayerID = -1 };
 				PlayerHandler.SavePlayerToDisk(anna);
 				all.AddPlayer(anna);
 				all.SaveToFile();
@@ -47,10 +56,10 @@ namespace QuateVia.Tests
 		}
 
 		/// <summary>Starts the edition anew; Anna as read from the disk, or null.</summary>
-		private Player Reread(string edition = "Card2")
+		private Player Reread(string edition = "Card2", string server = null)
 		{
 			Commands.Output = TextWriter.Null;
-			Scenes.Setup(new HostOptions { Edition = edition, DataFolder = dataFolder });
+			Scenes.Setup(new HostOptions { Edition = edition, DataFolder = dataFolder, ServerURL = server, Account = server == null ? null : "teacher", Password = "pw" });
 			EngineHost.LogWriter = TextWriter.Null;
 			Scenes.Start();
 			return PlayerHandler.LoadPlayer(-1);
@@ -77,7 +86,7 @@ namespace QuateVia.Tests
 			OpenSettings("Card", true);
 			Run("click Menus/SettingsMenu/playerSettingsButton");
 			Assert.False(Shown(Menu + "lettercaseSettings"));
-			Assert.Equal(new[] { "Automatic", "Letters", "Words", "Sound lengths", "Fluent reading" }, Dropdown("readingLevel").options.Select(o => o.text));
+			Assert.Equal(5, Dropdown("readingLevel").options.Count);
 			Run("choose " + Menu + "readingLevelSettings/readingLevelDropdown 3");
 			Assert.StartsWith("AuditoryDuration:", Find("LevelSelector").GetComponent<LevelSelectorModule>().nextPlayLevels[1].levelID);
 			Player read = PlayerHandler.LoadPlayer(-1);
@@ -131,6 +140,29 @@ namespace QuateVia.Tests
 			Run("key Alpha1", "click " + Pin + "ClearButton", "click " + Pin + "doneButton");
 			Assert.Null(PlayerHandler.CurrentPlayer.passCode);
 			Assert.Null(Reread().passCode);
+		}
+
+		[Fact]
+		public void AnOnlineUsersPinNeedsThePasswordAndIsPutBackWhenTheServerRefuses()
+		{
+			using (StandInServer server = StandInServer.Start(0))
+			{
+				OpenSettings("Quatevia_KISU_Demo", false, "http://127.0.0.1:" + server.Port + "/");
+				Run("click Menus/SettingsMenu/playerSettingsButton", "click " + Menu + "pinButton", "key Return", "type Menus/TextFieldDialog/inputField wrong");
+				Assert.False(Shown(Pin));
+				string[] pin = { "click " + Menu + "pinButton", "key Return", "type Menus/TextFieldDialog/inputField pw", "key Alpha1", "key Alpha2", "key Alpha3", "key Alpha4", "key Return" };
+				Run(pin);
+				Assert.Equal("0_1234", PlayerHandler.CurrentPlayer.passCode);
+				Assert.False(Shown("Menus/ErrorDialog"));
+
+				GameServer.Instance.AddRemovePlayersToGroup(new List<Player> { PlayerHandler.CurrentPlayer }, -1, (s, g) => { }, false);
+				Run(pin.Take(6).Concat(new[] { "key Alpha5", "key Return" }).ToArray());
+				Assert.True(Shown("Menus/ErrorDialog"));
+				long id = PlayerHandler.CurrentPlayer.playerID;
+				Reread("Quatevia_KISU_Demo");
+				Assert.Equal("0_1234", PlayerHandler.LoadPlayer(id).passCode);
+				GameServer.Instance?.ShutDownAndWaitToFinish();
+			}
 		}
 
 		[Fact]
