@@ -236,7 +236,7 @@ namespace QuateVia.Host
 				case TMP_Text x: return "text \"" + x.text.Replace("\n", "\\n") + "\"" + (x.color.a < 1f ? ", alpha " + F(x.color.a) : "");
 				case RawImage x: return "raw image " + (x.texture ? x.texture.width + "x" + x.texture.height : "empty")
 					+ ", size " + F(x.rectTransform().sizeDelta.x) + "x" + F(x.rectTransform().sizeDelta.y) + ", scale " + F(x.transform.localScale.x);
-				case Image x: return "image" + (x.sprite ? " " + x.sprite.name : "");
+				case Image x: return "image" + (x.sprite ? " " + x.sprite.name : "") + (x.color.Equals(Color.white) ? "" : ", colour " + F(x.color.r) + " " + F(x.color.g) + " " + F(x.color.b));
 				case CanvasGroup x: return "group alpha " + F(x.alpha) + (x.interactable ? "" : ", not interactable") + (x.blocksRaycasts ? "" : ", not blocking");
 				case Canvas x: return "canvas scale " + F(x.scaleFactor);
 				case Camera x: return "camera aspect " + F(x.aspect) + (x.targetTexture ? ", renders to texture" : "");

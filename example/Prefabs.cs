@@ -12,7 +12,7 @@ using static QuateVia.Host.Scenes;
 
 namespace QuateVia.Host
 {
-	public static class Prefabs
+	public static partial class Prefabs
 	{
 		public static void Register()
 		{
@@ -29,6 +29,7 @@ namespace QuateVia.Host
 			EngineHost.RegisterPrefab("ConfirmDialog", () => Dialog("ConfirmDialog"));
 			EngineHost.RegisterPrefab("ErrorDialog", () => Dialog("ErrorDialog"));
 			EngineHost.RegisterPrefab("ProgressDialogCanvas", ProgressDialog);
+			RegisterPlayerManagerPrefabs();
 		}
 
 		static Sprite Icon(string name)

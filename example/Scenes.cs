@@ -20,7 +20,7 @@ using UnityEngine.UI;
 
 namespace QuateVia.Host
 {
-	public static class Scenes
+	public static partial class Scenes
 	{
 		/// <summary>A fresh engine with the host's scenes, prefabs and launch settings registered.</summary>
 		public static void Setup(HostOptions options)
@@ -39,8 +39,9 @@ namespace QuateVia.Host
 			EngineHost.RegisterScene("Boot", Boot);
 			EngineHost.RegisterScene(SceneName.PlayerSelector.ToString(), PlayerSelector);
 			EngineHost.RegisterScene("Test", Test);
-			// Scenes still without their objects: the player manager and the player creation scenes.
-			foreach (SceneName empty in new[] { SceneName.PlayerManager, SceneName.LootBoxScreen, SceneName.CardProjectUserRegistrationScreen })
+			RegisterPlayerManagerScenes();
+			// Scenes still without their objects: the player creation scenes.
+			foreach (SceneName empty in new[] { SceneName.LootBoxScreen, SceneName.CardProjectUserRegistrationScreen })
 				EngineHost.RegisterScene(empty.ToString(), () => { });
 			Prefabs.Register();
 		}
@@ -60,16 +61,17 @@ namespace QuateVia.Host
 		/// Fills each unset serialized field (public or [SerializeField]) of the component that
 		/// refers to a GameObject or a component with the object named after the field anywhere below
 		/// the component's object, made as a child when there is none, with the component added when
-		/// missing. New components of the game's own types are filled the same way.
+		/// missing. New components of the game's own types are filled the same way. Fields named
+		/// in skip are left unset.
 		/// </summary>
-		public static T Fill<T>(T component) where T : Component
+		public static T Fill<T>(T component, params string[] skip) where T : Component
 		{
 			for (Type t = component.GetType(); t != null && t.Assembly != typeof(MonoBehaviour).Assembly; t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
 					if (f.FieldType != typeof(GameObject) && !typeof(Component).IsAssignableFrom(f.FieldType)) continue;
-					if (f.GetValue(component) as UnityEngine.Object) continue;
+					if (f.GetValue(component) as UnityEngine.Object || Array.IndexOf(skip, f.Name) >= 0) continue;
 					f.SetValue(component, Child(component.transform, f.Name, f.FieldType));
 				}
 			return component;
@@ -103,9 +105,13 @@ namespace QuateVia.Host
 			return null;
 		}
 
-		/// <summary>Sets a serialized field by name (for private [SerializeField] fields).</summary>
-		public static void Bind(Component component, string field, object value) =>
-			component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(component, value);
+		/// <summary>Sets a serialized field by name (for private [SerializeField] fields, also a base class's).</summary>
+		public static void Bind(Component component, string field, object value)
+		{
+			Type t = component.GetType();
+			while (t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) == null) t = t.BaseType;
+			t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(component, value);
+		}
 
 		public static GameObject UI(string name, Transform parent) => EngineHost.CreateObject(name, parent, true);
 
@@ -134,7 +140,7 @@ namespace QuateVia.Host
 			return s;
 		}
 
-		static void Open(string menu) => MenuManager.Instance.SwitchMenu(menu);
+		internal static void Open(string menu) => MenuManager.Instance.SwitchMenu(menu);
 
 		// ---- scenes ----
 
@@ -278,6 +284,10 @@ namespace QuateVia.Host
 			uiCamera.GetComponent<Camera>().aspect = 16f / 9f;
 
 			new GameObject("EventSystem").AddComponent<EventSystem>().gameObject.AddComponent<PhysicalDragThreshold>();
+			// The player info menu (opened from a level selector's pause menu) with the module that such a
+			// scene holds: PlayerInfoSubmenu runs its loading there.
+			Button("PlayerInfoButton", canvas, () => Open("PlayerInfoSubmenu"));
+			new GameObject("Module").AddComponent<GameModule>();
 
 			GameObject particles = new GameObject("Particles");
 			particles.transform.localPosition = new Vector3(1, 2, 0);

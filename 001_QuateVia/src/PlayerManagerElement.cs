@@ -332,6 +332,7 @@ public class PlayerManagerElement : MonoBehaviour
             {
                 this.ProgressValue = QuateVia.game.GameSettings.PlayerStatsProvider.GetPlayerMainProgress(player);
                 this.progressTextStr = QuateVia.game.GameSettings.PlayerStatsProvider.GetPlayerMainProgressText(player);
+                this.progressText.text = this.progressTextStr;
             }
         }
         else

@@ -38,4 +38,14 @@ public class PlayerManagerSort : MonoBehaviour
 	{
 		sortValue = value;
 	}
+
+	/// <summary>
+	/// Sorts the player manager by this field: first in the default direction, then turning the
+	/// direction on each further click.
+	/// </summary>
+	public void OnClick()
+	{
+		int direction = sortValue == 0 ? defaultSortDirection : -sortValue;
+		FindObjectOfType<PlayerManager>().Sort(this, direction, buttonText.text);
+	}
 }

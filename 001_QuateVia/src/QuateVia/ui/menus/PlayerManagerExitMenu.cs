@@ -45,6 +45,7 @@ namespace QuateVia.ui.menus
             if (!UserHandler.Instance.CurrentUser.isLocal)
             {
                 UserHandler.Instance.CurrentUser.settings.askForPlayerManagerPassword = askForPasswordToggle.isOn;
+                UserHandler.Instance.SaveToFile();
             }
         }
         
