@@ -39,10 +39,17 @@ namespace QuateVia.Host
 			EngineHost.RegisterScene("Boot", Boot);
 			EngineHost.RegisterScene(SceneName.PlayerSelector.ToString(), PlayerSelector);
 			EngineHost.RegisterScene("Test", Test);
+			EngineHost.RegisterScene("JoinDemo", JoinDemoScene);
+			EngineHost.RegisterScene("MinimalPairDemo", MinimalPairDemoScene);
+			EngineHost.RegisterScene("DialogueGame", DialogueGameScene);
+			// The map where a finished level lands; its level selector comes with the level lists.
+			EngineHost.RegisterScene(SceneName.GameMapScene.ToString(), () => { });
 			RegisterPlayerManagerScenes();
 			// Scenes still without their objects: the player creation scenes.
 			foreach (SceneName empty in new[] { SceneName.LootBoxScreen, SceneName.CardProjectUserRegistrationScreen })
 				EngineHost.RegisterScene(empty.ToString(), () => { });
+			EngineHost.RegisterScene("Digging", Digging);
+			EngineHost.RegisterScene("SaveGame", SaveGame);
 			Prefabs.Register();
 		}
 
