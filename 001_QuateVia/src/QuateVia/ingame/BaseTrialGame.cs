@@ -125,8 +125,8 @@ namespace QuateVia.ingame
 		}
 
 		/// <summary>
-		/// Writes the level's minilog for the current player; a module scene started on its own has
-		/// no player, and then nothing is recorded.
+		/// Writes the level's minilog for the current player and checks the edition's dimension
+		/// triggers; a module scene started on its own has no player, and then nothing is recorded.
 		/// </summary>
 		private void SaveLevelResults()
 		{
@@ -137,12 +137,15 @@ namespace QuateVia.ingame
 			}
 			if (GameSettings.logging.miniLogs)
 			{
-				miniLog.levelID = level.moduleName;
+				miniLog.levelID = level.levelID;
 				miniLog.timestamp = DateTime.UtcNow.Ticks;
 				miniLog.levelTime = (long)((Time.time - levelStartTime) * 1000f);
 				player.MiniLogs.SaveMiniLog(miniLog);
 			}
-			// LEAD: join the dimension-trigger check of issue 8 here (the edition's triggers checked against player.progress).
+			if (GameSettings.dimensionSettings != null)
+			{
+				GameSettings.dimensionSettings.CheckDimensionTriggers(player);
+			}
 		}
 
 		/// <summary>
