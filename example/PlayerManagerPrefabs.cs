@@ -29,7 +29,7 @@ namespace QuateVia.Host
 			EngineHost.RegisterPrefab("LetterMistakesAlert", () =>
 			{
 				GameObject row = RowModel("LetterMistakesAlert", null, "label", "tooltip");
-				UI<Image>("icon", row.transform);
+				UI<Image>("levelIcon", row.transform);
 				return row;
 			});
 			EngineHost.RegisterPrefab("PlayerGroupAssignDialog", GroupAssignDialog);

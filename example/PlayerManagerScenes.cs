@@ -121,7 +121,7 @@ namespace QuateVia.Host
 
 			card.statRowModel = RowModel("statRowModel", card.transform, "label", "value", "tooltip");
 			card.alertRowModel = RowModel("alertRowModel", card.transform, "label", "tooltip");
-			UI<Image>("icon", card.alertRowModel.transform);
+			UI<Image>("levelIcon", card.alertRowModel.transform);
 			Button("CloseButton", card.transform, card.CloseExpandedCard);
 			Button("settingsButton", card.transform, card.OpenPlayerSettings);
 			Fill(card, "selectionToggle", "statsButton", "dynamicFieldArea", "dynamicFieldName", "dynamicFieldValue");

@@ -92,7 +92,7 @@ public class PlayerManagerExpandedElement : PlayerManagerElement
 	/// </summary>
 	public RectTransform statRows;
 	/// <summary>
-	/// Row models with "label", "value" and "tooltip" texts; an alert row also has an "icon".
+	/// Row models with "label", "value" and "tooltip" texts; an alert row also has a "levelIcon".
 	/// Graph and custom alert rows use the prefab their row names.
 	/// </summary>
 	public GameObject statRowModel;
@@ -151,9 +151,12 @@ public class PlayerManagerExpandedElement : PlayerManagerElement
 			foreach (AlertRow alert in alerts)
 			{
 				CustomAlertRow custom = alert as CustomAlertRow;
-				GameObject row = AddRow(custom != null ? Resources.Load<GameObject>(custom.prefabName) : alertRowModel, alert.text, null, alert.tooltip);
+				// A custom (letter mistakes) row shows the letters.
+				GameObject row = custom != null
+					? AddRow(Resources.Load<GameObject>(custom.prefabName), custom.alert.AdditionalInfo, null, alert.tooltip)
+					: AddRow(alertRowModel, alert.text, null, alert.tooltip);
 				// Only medium and high alerts have an icon colour; lower ones show no icon.
-				Transform icon = row.transform.Find("icon");
+				Transform icon = row.transform.Find("levelIcon");
 				if (icon != null)
 				{
 					icon.gameObject.SetActive(alert.alertLevel >= PlayerAlertLevel.MediumAlert);

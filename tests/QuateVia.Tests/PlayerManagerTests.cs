@@ -5,6 +5,7 @@ using QuateVia.files;
 using QuateVia.Host;
 using QuateVia.player;
 using QuateVia.player.alerts;
+using QuateVia.Protobuf.Logging;
 using QuateVia.ui.menus;
 using QuateVia.user;
 using TMPro;
@@ -28,6 +29,7 @@ namespace QuateVia.Tests
 
 		public void Dispose()
 		{
+			PlayerDataSaver.Instance.SaveToDisk();
 			ProgressDialogUI.CloseProgressDialog();
 			EngineHost.Reset();
 			EngineHost.LogWriter = Console.Error;
@@ -176,14 +178,18 @@ namespace QuateVia.Tests
 		}
 
 		[Fact]
-		public void AnExpandedCardShowsThePlayerAndEscapeClosesIt()
+		public void AnExpandedCardShowsThePlayerWithTheStatisticsUpdatedFirstAndEscapeClosesIt()
 		{
-			Start();
+			Start("KirjaintenAanne");
+			ProtoMiniLog log = new ProtoMiniLog { levelID = "Letters:A I O", timestamp = DateTime.UtcNow.Ticks, levelTime = 120000 };
+			for (int i = 0; i < 4; i++) log.trials.Add(new ProtoMiniLogTrial { target = "A", answer = "A", answerWasCorrect = true, trialSelectableTime = 2f });
+			PlayerHandler.LoadPlayer(-3).MiniLogs.SaveMiniLog(log);
 			Run("scene PlayerManager", "click " + List + "/PlayerCard(Clone)[2]", "wait 0.5");
-			EngineHost.LogWriter = Console.Out; Commands.Output = Console.Out; Commands.Show("");
 			Assert.True(Shown("ExpandedCardCanvas/ExpandedCard"));
 			Assert.Equal("Cecilia", Text("ExpandedCardCanvas/ExpandedCard/nameText"));
 			Assert.Equal("01.01.2022", Text("ExpandedCardCanvas/ExpandedCard/createdTimeText"));
+			Assert.Equal("2m", Text(List + "/PlayerCard(Clone)[2]/levelPlayTime"));
+			Assert.Equal("1/23", Text("ExpandedCardCanvas/ExpandedCard/statRows/statRowModel(Clone)[1]/value"));
 			Run("key Escape");
 			Assert.False(Shown("ExpandedCardCanvas"));
 			Run("click " + List + "/PlayerCard(Clone)[0]/statsButton", "click ExpandedCardCanvas/ExpandedCard/CloseButton");
