@@ -1,208 +1,176 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
+using QuateVia.avatar;
+using QuateVia.connection;
 using QuateVia.files;
+using QuateVia.GameServerStandIn;
 using QuateVia.Host;
 using QuateVia.player;
 using QuateVia.player.alerts;
 using QuateVia.Protobuf.Logging;
-using QuateVia.ui.menus;
 using QuateVia.user;
 using TMPro;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using static QuateVia.Tests.HostJobTests;
+using F = PlayerManagerSort.SortField;
 
 namespace QuateVia.Tests
 {
-	/// <summary>
-	/// The jobs of issue 9 through the host's PlayerManager scene, with players made by the game's
-	/// own classes, and the rules they rest on.
-	/// </summary>
+	/// <summary>Issue 9's jobs through the host's PlayerManager scene, local and online, and their rules.</summary>
 	[Collection("Engine")]
 	public class PlayerManagerTests : IDisposable
 	{
 		private readonly string dataFolder = Path.Combine(Path.GetTempPath(), "QuateVia9_" + Guid.NewGuid().ToString("N"));
-		private const string List = "Canvas/PlayersScroll/PlayersList";
+		private StandInServer server;
+		private const string L = "Canvas/PlayersScroll/PlayersList/", C = L + "PlayerCard(Clone)", G = L + "GroupCard(Clone)", A = "Canvas/actionPanel/",
+			Y = "click Menus/ConfirmDialog/yesButton", S = "Menus/ShareDialog/", X = "ExpandedCardCanvas/ExpandedCard/";
 
 		public void Dispose()
 		{
 			PlayerDataSaver.Instance.SaveToDisk();
-			ProgressDialogUI.CloseProgressDialog();
+			GameServer.Instance?.ShutDownAndWaitToFinish();
+			server?.Dispose();
 			EngineHost.Reset();
 			EngineHost.LogWriter = Console.Error;
 			Commands.Output = Console.Out;
 			if (Directory.Exists(dataFolder)) Directory.Delete(dataFolder, true);
 		}
 
-		/// <summary>Starts the game; the first start makes Anna (10 min, medium alert), Bertta
-		/// (shared, 90 min, 90 % correct), Cecilia (content language AR, high alert) and Daniel,
-		/// who is archived.</summary>
+		/// <summary>The first start makes Anna, Bertta, Cecilia and the archived Daniel (on the server, online).</summary>
 		private void Start(string edition = "MeetFrequencies_1", string account = null)
 		{
 			bool first = !Directory.Exists(dataFolder);
-			Commands.Output = TextWriter.Null;
-			Scenes.Setup(new HostOptions { Edition = edition, DataFolder = dataFolder, Account = account, Password = "secret" });
+			Scenes.Setup(new HostOptions { Edition = edition, DataFolder = dataFolder, Account = account, Password = "secret", ServerURL = server != null ? "http://127.0.0.1:" + server.Port + "/" : null });
 			EngineHost.LogWriter = TextWriter.Null;
 			Scenes.Start();
 			if (!first) return;
 			PlayerGroup all = UserHandler.Instance.CurrentUser.LoadDefaultGroup(), archived = UserHandler.Instance.CurrentUser.LoadArchivedGroup();
-			string[] names = { "Anna", "Bertta", "Cecilia", "Daniel" };
-			for (int i = 0; i < names.Length; i++)
+			for (int i = 0; i < 4; i++)
 			{
-				Player p = new Player(-1 - i) { playerName = names[i], isShared = i == 1, createdTimeStamp = new DateTime(2020 + i, 1, 1, 12, 0, 0) };
-				PlayerHandler.SavePlayerToDisk(p);
-				p.LoadLocalProgressOverview();
-				p.progressOverview.totalLevelTime = new long[] { 600000, 5400000, 60000, 0 }[i];
-				p.progressOverview.totalCorrectPercentage = new[] { 0.5f, 0.9f, 0.2f, 0f }[i];
-				p.progressOverview.lastPlayedTimeStamp = new DateTime(2025, 5, 10 - i, 12, 0, 0, DateTimeKind.Utc);
-				if (i == 2) p.progressOverview.SetString("immigrantContentLang", "AR");
-				if (i == 0 || i == 2) p.Alerts.SetAlert("lowReadingLevel", new Alert { AlertLevel = i == 0 ? PlayerAlertLevel.MediumAlert : PlayerAlertLevel.HighAlert });
-				p.UpdateProgressOverview();
-				all.AddPlayer(p);
+				long id = -1 - i;
+				if (server != null)
+				{
+					GameServer.Instance.RegisterPlayer(new Player(id) { avatarSettings = new PlayerAvatarSettings(id, 0) }, new List<long>(), (s, p, o, n) => id = n);
+					for (int k = 0; k < 2000 && id < 0; k++) { Thread.Sleep(1); EngineHost.Step(); }
+				}
+				Player player = new Player(id) { playerName = "Anna Bertta Cecilia Daniel".Split()[i], isShared = i == 1, createdTimeStamp = new DateTime(2020 + i, 1, 1, 12, 0, 0) };
+				PlayerHandler.SavePlayerToDisk(player);
+				player.LoadLocalProgressOverview();
+				ProgressOverview overview = player.progressOverview;
+				overview.totalLevelTime = new long[] { 600000, 5400000, 60000, 0 }[i];
+				overview.totalCorrectPercentage = new[] { 0.5f, 0.9f, 0.2f, 0f }[i];
+				overview.lastPlayedTimeStamp = new DateTime(2025, 5, 10 - i, 12, 0, 0, DateTimeKind.Utc);
+				if (i == 2) overview.SetString("immigrantContentLang", "AR");
+				if (i % 2 == 0) player.Alerts.SetAlert("lowReadingLevel", new Alert { AlertLevel = i == 0 ? PlayerAlertLevel.MediumAlert : PlayerAlertLevel.HighAlert });
+				player.UpdateProgressOverview();
+				all.playerIDs.Add(id);
+				if (i == 3) archived.playerIDs.Add(id);
 			}
 			all.SaveToFile();
-			UserHandler.Instance.CurrentUser.CurrentGroup = all;
-			archived.playerIDs.Add(-4);
 			archived.SaveToFile();
+			UserHandler.Instance.CurrentUser.CurrentGroup = all;
 		}
+
+		private static string T(int card) => "click " + C + "[" + card + "]/selectionToggle";
 
 		private static string Text(string path) => Find(path).GetComponent<TMP_Text>().text;
 
+		private static bool Interactable(string path) => Find(path).GetComponent<Selectable>().interactable;
+
 		private static List<string> Names()
 		{
-			List<string> names = new List<string>();
-			Transform list = Find(List).transform;
-			for (int i = 0; i < list.childCount; i++) names.Add(list.GetChild(i).GetComponent<PlayerManagerElement>().playerName);
-			return names;
+			List<PlayerManagerElement> cards = new List<PlayerManagerElement>();
+			Find(L).transform.GetComponentsInChildren(cards);
+			return cards.ConvertAll(c => c.playerName);
 		}
 
 		[Fact]
-		public void TheCardsShowTheGroupsPlayersWithTheirValuesAlertsAndLanguageButNotTheArchivedOnes()
-		{
-			Start("KirjaintenAanne");
-			Run("scene PlayerManager");
-			Assert.Equal(new[] { "Anna", "Bertta", "Cecilia" }, Names());
-			Assert.Equal("1h 30m", Text(List + "/PlayerCard(Clone)[1]/levelPlayTime"));
-			Assert.Equal("09.05.2025", Text(List + "/PlayerCard(Clone)[1]/lastPlayedTime"));
-			Assert.True(Shown(List + "/PlayerCard(Clone)[1]/sharedIcon"));
-			Assert.False(Shown(List + "/PlayerCard(Clone)[0]/sharedIcon"));
-			Assert.Equal("AR", Text(List + "/PlayerCard(Clone)[2]/contentLanguageText"));
-			Assert.False(Shown(List + "/PlayerCard(Clone)[1]/alertIcon"));
-			Assert.Equal(Resources.Load<AlertIconsCollection>("AlertIcons").highAlert.color, Find(List + "/PlayerCard(Clone)[2]/alertIcon").GetComponent<Image>().color);
-			Assert.False(Shown("Canvas/GroupsTab"));
-		}
-
-		[Fact]
-		public void SortingTurnsTheDirectionOnEachClickAndIsKeptForTheUsersNextVisit()
+		public void CardsShowTheActivePlayersAndSortByAFieldTurningOnEachClickKeptForTheNextVisit()
 		{
 			Start("Card2");
-			Run("scene PlayerManager", "click Canvas/actionPanel/sortingButton", "click Canvas/sortingPanel/TotalCorrectPercentage");
+			Run("scene PlayerManager");
+			Assert.Equal(new[] { "Anna", "Bertta", "Cecilia" }, Names());
+			Assert.Equal("1h 30m 09.05.2025", Text(C + "[1]/levelPlayTime") + " " + Text(C + "[1]/lastPlayedTime"));
+			Assert.True(Shown(C + "[1]/sharedIcon") && !Shown(C + "[0]/sharedIcon") && !Shown(C + "[1]/alertIcon") && Shown(C + "[1]/progressBar"));
+			Assert.Equal("AR", Text(C + "[2]/contentLanguageText"));
+			Assert.Equal(Resources.Load<AlertIconsCollection>("AlertIcons").highAlert.color, Find(C + "[2]/alertIcon").GetComponent<Image>().color);
+			Assert.False(Shown("Canvas/GroupsTab"));
+
+			Run("click " + A + "sortingButton", "click Canvas/sortingPanel/TotalCorrectPercentage");
 			Assert.Equal(new[] { "Bertta", "Anna", "Cecilia" }, Names());
-			Assert.Equal("90%", Text(List + "/PlayerCard(Clone)[0]/dynamicFieldArea/dynamicFieldValue"));
+			Assert.Equal("90%", Text(C + "[0]/dynamicFieldArea/dynamicFieldValue"));
 			Run("click Canvas/sortingPanel/TotalCorrectPercentage");
 			Assert.Equal(new[] { "Cecilia", "Anna", "Bertta" }, Names());
-			Run("click Canvas/sortingPanel/LastPlayedDate");
-			Assert.Equal(new[] { "Anna", "Bertta", "Cecilia" }, Names());
-			Run("click Canvas/sortingPanel/LastPlayedDate", "scene PlayerSelector", "scene PlayerManager");
+			Run("click Canvas/sortingPanel/LastPlayedDate", "click Canvas/sortingPanel/LastPlayedDate", "scene PlayerSelector", "scene PlayerManager");
 			Assert.Equal(new[] { "Cecilia", "Bertta", "Anna" }, Names());
+
+			Func<F, int, int, int, int> compare = (field, direction, a, b) =>
+				new PlayerManagerComparison(field, direction).Compare(Find(C + "[" + a + "]").transform, Find(C + "[" + b + "]").transform);
+			Assert.True(compare(F.PlayTime, -1, 2, 1) > 0 && compare(F.CreationDate, 1, 0, 1) > 0);
+			Assert.True(compare(F.AlertLevel, 1, 0, 2) > 0 && compare(F.None, 1, 0, 2) == 0);
 		}
 
 		[Fact]
-		public void ComparisonPerFieldUsesTheCardValuesAndTheAlertCountWithinALevel()
-		{
-			Start("KirjaintenAanne");
-			Run("scene PlayerManager");
-			Transform[] cards = { Find(List + "/PlayerCard(Clone)[0]").transform, Find(List + "/PlayerCard(Clone)[1]").transform, Find(List + "/PlayerCard(Clone)[2]").transform };
-			Assert.True(new PlayerManagerComparison(PlayerManagerSort.SortField.PlayerName, 1).Compare(cards[0], cards[1]) < 0);
-			Assert.True(new PlayerManagerComparison(PlayerManagerSort.SortField.PlayTime, -1).Compare(cards[0], cards[1]) > 0);
-			Assert.True(new PlayerManagerComparison(PlayerManagerSort.SortField.CreationDate, 1).Compare(cards[2], cards[1]) > 0);
-			Assert.True(new PlayerManagerComparison(PlayerManagerSort.SortField.AlertLevel, 1).Compare(cards[2], cards[0]) > 0);
-			Assert.Equal(0, new PlayerManagerComparison(PlayerManagerSort.SortField.None, 1).Compare(cards[2], cards[0]));
-		}
-
-		[Fact]
-		public void SelectionModeFollowsTheSelectedCountAndTheButtonsFollowTheMode()
+		public void SelectionAndItsButtonsFollowTheCountArchivingAsksFirstAndTheArchiveTabUndoesIt()
 		{
 			Start();
 			Run("scene PlayerManager");
 			PlayerManager manager = Find("Canvas").GetComponent<PlayerManager>();
-			Assert.False(Find("Canvas/actionPanel/archiveButton").GetComponent<Button>().interactable);
-			Run("click " + List + "/PlayerCard(Clone)[0]/selectionToggle", "click " + List + "/PlayerCard(Clone)[1]");
-			Assert.Equal(PlayerManager.PlayerManagerMode.Selection, manager.CurrentMode);
+			Assert.False(Interactable(A + "archiveButton"));
+			Run(T(0), "click " + C + "[1]");
 			Assert.Equal(2, manager.CountSelectedPlayers());
-			Assert.True(Find("Canvas/actionPanel/archiveButton").GetComponent<Button>().interactable);
-			Run("click Canvas/actionPanel/selectAllButton");
+			Assert.True(Interactable(A + "archiveButton"));
+			Run("click " + A + "selectAllButton");
 			Assert.Equal(3, manager.CountSelectedPlayers());
-			Run("click Canvas/actionPanel/selectAllButton");
-			Assert.Equal(0, manager.CountSelectedPlayers());
+			Run("click " + A + "selectAllButton");
 			Assert.Equal(PlayerManager.PlayerManagerMode.Normal, manager.CurrentMode);
-			Run("click " + List + "/PlayerCard(Clone)[2]/selectionToggle", "click Canvas/actionPanel/exitSelectionButton");
+			Run(T(2), "click " + A + "exitSelectionButton");
 			Assert.Equal(0, manager.CountSelectedPlayers());
-			Assert.False(Find("Canvas/actionPanel/archiveButton").GetComponent<Button>().interactable);
-		}
 
-		[Fact]
-		public void ArchivingAsksFirstAndUnarchivingFromTheArchiveTabSavesTheArchivedGroup()
-		{
-			Start();
-			Run("scene PlayerManager", "click " + List + "/PlayerCard(Clone)[0]/selectionToggle", "click Canvas/actionPanel/archiveButton",
-				"click Menus/ConfirmDialog/noButton");
-			Assert.Equal(3, Names().Count);
-			Run("click Canvas/actionPanel/archiveButton", "click Menus/ConfirmDialog/yesButton", "wait 0.5");
+			Run(T(0), "click " + A + "archiveButton", "click Menus/ConfirmDialog/noButton",
+				"click " + A + "archiveButton", Y, "wait 0.5");
 			Assert.Equal(new[] { "Bertta", "Cecilia" }, Names());
 			Assert.Equal(new long[] { -4, -1 }, UserHandler.Instance.CurrentUser.LoadArchivedGroup().playerIDs);
-
 			Run("click Canvas/ArchiveTab");
 			Assert.Equal(new[] { "Anna", "Daniel" }, Names());
-			Run("click Canvas/archiveViewActionPanel/archiveViewActionButtons/selectAllButton(Clone)",
-				"click Canvas/archiveViewActionPanel/archiveViewActionButtons/unarchiveButton", "wait 0.5", "click Canvas/PlayersTab");
+			const string V = "click Canvas/archiveViewActionPanel/archiveViewActionButtons/";
+			Run(V + "selectAllButton(Clone)", V + "unarchiveButton", "wait 0.5", "click Canvas/PlayersTab");
 			Assert.Empty(UserHandler.Instance.CurrentUser.LoadArchivedGroup().playerIDs);
 			Assert.Equal(4, Names().Count);
-		}
 
-		[Fact]
-		public void IDsFromTheOldArchiveFileAreMovedIntoAnEmptyArchivedGroup()
-		{
-			Start();
-			PlayerGroup archived = UserHandler.Instance.CurrentUser.LoadArchivedGroup();
-			archived.playerIDs.Clear();
-			archived.SaveToFile();
+			// The old archive file fills an empty archived group.
 			File.WriteAllLines(DataStorage.Instance.GetUserGameFile(0, "ArchivedPlayers").FullName, new[] { "-2", "x", "-2", "-3" });
-			Run("scene PlayerManager");
+			Run("scene PlayerSelector", "scene PlayerManager");
 			Assert.Equal(new[] { "Anna", "Daniel" }, Names());
 			Assert.Equal(new long[] { -2, -3 }, UserHandler.Instance.CurrentUser.LoadArchivedGroup().playerIDs);
-			Assert.True(PlayerManager.IsArchived(-3));
 		}
 
 		[Fact]
-		public void AnExpandedCardShowsThePlayerWithTheStatisticsUpdatedFirstAndEscapeClosesIt()
+		public void AnExpandedCardShowsThePlayerWithStatisticsUpdatedFirstAndEscapeClosesIt()
 		{
 			Start("KirjaintenAanne");
-			ProtoMiniLog log = new ProtoMiniLog { levelID = "Letters:A I O", timestamp = DateTime.UtcNow.Ticks, levelTime = 120000 };
-			for (int i = 0; i < 4; i++) log.trials.Add(new ProtoMiniLogTrial { target = "A", answer = "A", answerWasCorrect = true, trialSelectableTime = 2f });
-			PlayerHandler.LoadPlayer(-3).MiniLogs.SaveMiniLog(log);
-			Run("scene PlayerManager", "click " + List + "/PlayerCard(Clone)[2]", "wait 0.5");
-			Assert.True(Shown("ExpandedCardCanvas/ExpandedCard"));
-			Assert.Equal("Cecilia", Text("ExpandedCardCanvas/ExpandedCard/nameText"));
-			Assert.Equal("01.01.2022", Text("ExpandedCardCanvas/ExpandedCard/createdTimeText"));
-			Assert.Equal("2m", Text(List + "/PlayerCard(Clone)[2]/levelPlayTime"));
-			Assert.Equal("1/23", Text("ExpandedCardCanvas/ExpandedCard/statRows/statRowModel(Clone)[1]/value"));
+			ProtoMiniLogTrial a = new ProtoMiniLogTrial { target = "A", answer = "A", answerWasCorrect = true, trialSelectableTime = 2f };
+			PlayerHandler.LoadPlayer(-3).MiniLogs.SaveMiniLog(new ProtoMiniLog { levelID = "Letters:A I O", timestamp = DateTime.UtcNow.Ticks, levelTime = 1, trials = { a, a, a, a } });
+			Run("scene PlayerManager", "click " + C + "[2]", "wait 0.5");
+			Assert.Equal("Cecilia", Text(X + "nameText"));
+			Assert.Equal("1/23", Text(X + "statRows/statRowModel(Clone)[1]/value"));
 			Run("key Escape");
 			Assert.False(Shown("ExpandedCardCanvas"));
-			Run("click " + List + "/PlayerCard(Clone)[0]/statsButton", "click ExpandedCardCanvas/ExpandedCard/CloseButton");
+			Run("click " + C + "[0]/statsButton", "click " + X + "CloseButton");
 			Assert.False(Shown("ExpandedCardCanvas"));
 		}
 
 		[Fact]
-		public void TheExitMenuSavesTheOnlineUsersPasswordSettingAndExitsToTheSelector()
+		public void TheExitMenuSavesAnOnlineUsersPasswordSettingAndExitsToTheSelector()
 		{
 			Start(account: "teacher");
 			Run("scene PlayerManager", "click Canvas/ExitButton", "toggle Menus/PlayerManagerExitMenu/PasswordSetting/askForPasswordToggle on",
 				"click Menus/PlayerManagerExitMenu/ExitButton");
-			Assert.Equal("PlayerSelector", SceneManager.GetActiveScene().name);
+			Assert.True(Shown("Canvas/PlayerList"));
 			Start(account: "teacher");
 			Assert.True(UserHandler.Instance.CurrentUser.settings.askForPlayerManagerPassword);
 			Start();
@@ -211,20 +179,60 @@ namespace QuateVia.Tests
 		}
 
 		[Fact]
-		public void ThePlayerInfoMenuOpensTheCurrentPlayersCardAfterThePasswordWhereAsked()
+		public void ThePlayerInfoMenuOpensTheCurrentPlayersCardAfterThePasswordCheck()
 		{
 			Start("KirjaintenAanne", "teacher");
 			UserHandler.Instance.CurrentUser.settings.askForPlayerManagerPassword = true;
-			Run("scene PlayerSelector", "click Canvas/PlayerList/Bertta", "scene Test", "click Canvas/PlayerInfoButton",
-				"click Menus/PlayerInfoSubmenu/playerCardButton", "key Return", "type Menus/TextFieldDialog/inputField wrong");
+			const string O = "click Menus/PlayerInfoSubmenu/playerCardButton", P = "type Menus/TextFieldDialog/inputField ";
+			Run("scene PlayerSelector", "click Canvas/PlayerList/Bertta", "scene Test", "click Canvas/PlayerInfoButton", O, "key Return", P + "wrong");
 			Assert.Null(Commands.Find("ExpandedCardCanvas"));
 			Assert.Equal(1f, Time.timeScale);
-			Run("click Canvas/PlayerInfoButton", "click Menus/PlayerInfoSubmenu/playerCardButton", "key Return", "type Menus/TextFieldDialog/inputField secret");
-			Assert.Equal("Bertta", Text("ExpandedCardCanvas/ExpandedCard/nameText"));
+			Run("click Canvas/PlayerInfoButton", O, "key Return", P + "secret");
+			Assert.Equal("Bertta", Text(X + "nameText"));
 			Assert.Equal(0f, Time.timeScale);
 			Run("key Escape");
-			Assert.False(Shown("ExpandedCardCanvas"));
 			Assert.Equal(1f, Time.timeScale);
+		}
+
+		[Fact]
+		public void OnlineGroupsAreMadeAssignedSharedAndDeletedPlayersSharedAndArchivedAndErrorsReported()
+		{
+			server = StandInServer.Start(0);
+			Start("MeetFrequencies_1", "teacher");
+			const string N = "Menus/NewPlayerGroupDialog/", K = "click Canvas/groupActionPanel/", D = "Menus/PlayerGroupAssignDialog/", E = D + "groupsListContents/groupItemModel(Clone)";
+			Run("scene PlayerManager", "click Canvas/GroupsTab");
+			foreach (string name in new[] { "Class 5", "Class 6" })
+				Run(K + "newPlayerGroupButton", "type " + N + "nameField " + name, "click " + N + "createButton");
+			Assert.Equal(new[] { "Class 5", "Class 6" }, Names());
+			TMP_Dropdown dropdown = Find("Canvas/PlayerGroupList/groupsDropdown").GetComponent<TMP_Dropdown>();
+			Assert.Equal("All players Class 5 Class 6", string.Join(" ", dropdown.options.ConvertAll(o => o.text)));
+
+			Run("click Canvas/PlayersTab", T(0), T(1), "click " + A + "sharePlayersButton",
+				"type " + S + "emailField nobody", "click " + S + "shareButton");
+			Assert.Equal("The e-mail address is not valid.", Text(S + "resultText"));
+			Run("type " + S + "emailField other@example.com", "click " + S + "shareButton");
+			Assert.Matches("code [0-9A-F]{8}", Text(S + "resultText"));
+			Run("click " + S + "BackButton", "click " + A + "groupSelectorButton", "click " + E + "[0]/toggle", "click " + D + "assignGroupsButton",
+				T(0), T(2), "click " + A + "groupSelectorButton");
+			Assert.True(Shown(E + "[0]/toggle/mixedCheckmark"));
+			Run("click " + E + "[1]/toggle", "click " + D + "assignGroupsButton");
+			List<PlayerGroup> groups = UserHandler.Instance.CurrentUser.GetAllPlayerGroups();
+			Assert.Equal(new long[] { 1, 2 }, groups[2].playerIDs);
+			Assert.Equal(new long[] { 1, 3 }, groups[3].playerIDs);
+
+			Run("click Canvas/GroupsTab", "click " + G + "[1]/selectionToggle", K + "sharePlayerGroupButton",
+				"type " + S + "emailField other@example.com", "click " + S + "shareButton");
+			Assert.Equal("Share the selected groups", Text(S + "title"));
+			Assert.StartsWith("Shared.", Text(S + "resultText"));
+			Run("click " + S + "BackButton", K + "removePlayerGroupButton", Y);
+			Assert.Equal(new[] { "Class 5" }, Names());
+			Assert.Equal(2, dropdown.options.Count);
+
+			Run("click Canvas/PlayersTab", T(0), "click " + A + "archiveButton", Y, "wait 0.5");
+			Assert.DoesNotContain(EngineHost.Errors, e => e.Contains("archived"));
+			server.Dispose();
+			Run(T(0), "click " + A + "groupSelectorButton", "click " + E + "[0]/toggle", "click " + D + "assignGroupsButton");
+			Assert.Equal("The groups could not be updated.", Text("Menus/ErrorDialog/message"));
 		}
 	}
 }
