@@ -63,17 +63,19 @@ namespace QuateVia.Host
 			return true;
 		}
 
-		/// <summary>While the game's server connections are busy, lets real time pass, then runs a
-		/// frame so that their replies reach the game, and one more for what they changed.</summary>
+		/// <summary>With a game server: lets real time pass while the game's server connections are
+		/// busy and runs a frame after, so that their replies reach the game, until no call is left;
+		/// then one more frame for what they changed.</summary>
 		public static void AwaitServers()
 		{
-			int round = 0;
-			for (; round < 100 && ServersBusy(); round++)
+			if (!connection.GameServer.hasInstance) return;
+			for (int round = 0; round < 100; round++)
 			{
 				while (ServersBusy()) System.Threading.Thread.Sleep(5);
 				EngineHost.Step();
+				if (!ServersBusy()) break;
 			}
-			if (round > 0) EngineHost.Step();
+			EngineHost.Step();
 		}
 
 		static bool ServersBusy() => connection.GameServer.InstanceProcessing || connection.AuthServer.InstanceProcessing || connection.LogServer.InstanceProcessing;

@@ -145,6 +145,9 @@ namespace QuateVia.Tests
 			Assert.Equal(Code.OK, Call(done => gs.ValidatePlayerCode(user, code, s => done(s)))[0]);
 			Assert.Equal(Code.InvalidAuthCode, Call(done => gs.ValidatePlayerCode(user, "NOCODE", s => done(s)))[0]);
 			Assert.Equal(Code.InsufficientRights, Call(done => gs.GetResearchCodes(new List<long> { 999 }, (s, codes) => done(s)))[0]);
+			r = Call(done => gs.getPlayerIDsResearch((s, ids) => done(s, ids)));
+			Assert.Equal(new[] { anna.playerID }, ((HashSet<long>)r[1]).ToArray());
+			Assert.Contains(anna.playerID.ToString(), File.ReadAllLines(Path.Combine(dataFolder, "playerids_KirjaintenAanne.txt")));
 
 			Assert.Equal(Code.OK, Call(done => gs.SetPlayerPIN(user, anna.playerID, "1234", s => done(s)))[0]);
 			Assert.Equal(Code.InvalidAuthCode, Call(done => gs.SetPlayerPIN(user, 999, "1234", s => done(s)))[0]);

@@ -1093,7 +1093,7 @@ namespace QuateVia.connection
 
 		public void getPlayerIDsResearch(getPlayerIDsResearchCallback callback)
 		{
-            var playerIDDataFile = new FileInfo("C:/temp/playerids_" + LaunchConfig.Instance.gameID + ".txt");
+            var playerIDDataFile = new FileInfo(Path.Combine(LaunchConfig.Instance.DataFolder, "playerids_" + LaunchConfig.Instance.gameID + ".txt"));
             string cursor = null;
 			HashSet<long> knownIDs = new HashSet<long>();
             try {
