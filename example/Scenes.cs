@@ -42,6 +42,7 @@ namespace QuateVia.Host
 			EngineHost.RegisterScene("JoinDemo", JoinDemoScene);
 			EngineHost.RegisterScene("MinimalPairDemo", MinimalPairDemoScene);
 			EngineHost.RegisterScene("DialogueGame", DialogueGameScene);
+			EngineHost.RegisterScene("FreestyleForming", FreestyleFormingScene);
 			// The map where a finished level lands; its level selector comes with the level lists.
 			EngineHost.RegisterScene(SceneName.GameMapScene.ToString(), () => { });
 			// Scenes still without their objects: the player manager and the player creation scenes.

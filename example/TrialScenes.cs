@@ -1,10 +1,12 @@
-// The host's scenes of the trial games JoinDemo, MinimalPairDemo and DialogueGame. Each holds its
+// The host's scenes of the trial games JoinDemo, MinimalPairDemo, DialogueGame and FreestyleForming. Each holds its
 // module with the trial behaviour, item behaviour, sound engine and item factory (with the item
 // prefab) the module binds, and the module's own objects. Art is blank; sounds missing from
 // Resources are the sound engine's short silences. Written for this project.
 using QuateVia.ingame;
 using QuateVia.ingame.demo;
 using QuateVia.ingame.dialoguegame;
+using QuateVia.ingame.freestyleforming;
+using QuateVia.ingame.sentenceforming;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -58,6 +60,42 @@ namespace QuateVia.Host
 			answer.text = answer.answerText = UI<TextMeshProUGUI>("answerText", answer.transform);
 			EngineHost.RegisterPrefab("DialogueAnswer", answer.gameObject);
 			game.trialItemFactory = Factory("answers", game.transform, answer);
+			TrialGame(game);
+		}
+
+		/// <summary>FreestyleForming: the hint words (pooled) under hintWordsPanel, the sentence panel
+		/// with its bubbles and word holders, the pieces (buttons) under "pieces", placed with a click,
+		/// and the forward button that submits the sentence.</summary>
+		static void FreestyleFormingScene()
+		{
+			FreestyleForming game = new GameObject("FreestyleForming").AddComponent<FreestyleForming>();
+			SentencePanel panel = game.sentencePanel = UI<SentencePanel>("sentencePanel", game.transform);
+			FreestyleTrialBehaviour behaviour = EngineHost.CreateObject("trialBehaviour", game.transform).AddComponent<FreestyleTrialBehaviour>();
+			Bind(behaviour, "sentencePanel", panel);
+			game.trialBehaviour = behaviour;
+			Child(game.transform, "itemBehaviour", typeof(SentenceItemBehaviour));
+			SentenceTrialObject piece = UI<SentenceTrialObject>("Piece", null);
+			Button button = piece.gameObject.AddComponent<Button>();
+			button.onClick.AddListener(piece.Clicked);
+			piece.selectable = button;
+			piece.itemBackground = piece.gameObject.AddComponent<Image>();
+			piece.text = UI<TextMeshProUGUI>("text", piece.transform);
+			EngineHost.RegisterPrefab("SentencePiece", piece.gameObject);
+			SentenceItemFactory factory = UI<SentenceItemFactory>("pieces", game.transform);
+			factory.itemPrefab = piece;
+			factory.sentencePanel = panel;
+			game.trialItemFactory = panel.itemFactory = factory;
+			panel.wordHolderPrefab = UI("WordHolder", null);
+			EngineHost.RegisterPrefab("WordHolder", panel.wordHolderPrefab);
+			Fill(panel).thoughtBubbles.SetActive(false);
+			HintWord hint = UI<HintWord>("HintWord", null);
+			hint.image = hint.gameObject.AddComponent<Image>();
+			hint.image.color = Color.gray;
+			hint.text = UI<TextMeshProUGUI>("text", hint.transform);
+			EngineHost.RegisterPrefab("HintWord", hint.gameObject);
+			Bind(game, "hintWordPrefab", hint);
+			UI("hintWordsPanel", game.transform).SetActive(false);
+			game.forwardButton = Button("forwardButton", game.transform, game.ApplySentence).gameObject;
 			TrialGame(game);
 		}
 

@@ -93,7 +93,7 @@ namespace QuateVia.adaptation
 			}
 		}
 
-		private Trial AddTrial(string name)
+		protected Trial AddTrial(string name)
 		{
 			Trial trial = new Trial();
 			trial.trialName = name;
@@ -101,7 +101,7 @@ namespace QuateVia.adaptation
 			return trial;
 		}
 
-		private static TrialItem NewItem(string richText, string plainText, int index, string soundFolder)
+		protected static TrialItem NewItem(string richText, string plainText, int index, string soundFolder)
 		{
 			TrialItem item = new TrialItem();
 			item.RichText = richText;

@@ -68,8 +68,17 @@ namespace QuateVia.ingame
 			{
 				level = GetLevelForTesting();
 			}
-			adaptation = new BaseAdaptation();
+			adaptation = CreateAdaptation();
 			adaptation.ReadLevel(level);
+		}
+
+		/// <summary>
+		/// The adaptation that reads the level and chooses its trials; a module with its own
+		/// adaptation returns that.
+		/// </summary>
+		protected virtual BaseAdaptation CreateAdaptation()
+		{
+			return new BaseAdaptation();
 		}
 
 		/// <summary>

@@ -40,6 +40,11 @@ namespace QuateVia.ingame.freestyleforming
 			itemKnownChecker = (IFreestyleItemKnownCheck)adaptation.levelSettings.adaptationSettings.GetAdaptationParam<object> (FreestyleFormingAdaptation.AdaptationParams.itemKnownChecker, null);
 		}
 
+		protected override BaseAdaptation CreateAdaptation ()
+		{
+			return new FreestyleFormingAdaptation ();
+		}
+
 		#if TRAILER_GRAPHICS || OFFLINE_TEST
 		public override GameLevel GetLevelForTesting ()
 		{
