@@ -35,6 +35,7 @@ namespace QuateVia.Host
 			EngineHost.RegisterResource("ContentLanguages", ContentLanguages);
 			EngineHost.RegisterScene("PlayerSettingsEmbedded", EmbeddedPlayerSettings);
 			EngineHost.RegisterScene("LevelSelector", LevelSelector);
+			RegisterPlayerManagerPrefabs();
 		}
 
 		static Sprite Icon(string name)
