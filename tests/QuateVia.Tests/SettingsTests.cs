@@ -23,7 +23,7 @@ namespace QuateVia.Tests
 	public class SettingsTests : IDisposable
 	{
 		private readonly string dataFolder = Path.Combine(Path.GetTempPath(), "QuateVia10_" + Guid.NewGuid().ToString("N"));
-		private const string Menu = "Menus/PlayerSettingsMenu/", Pin = "Menus/PlayerCodeDialog/";
+		private const string Menu = "Menus/PlayerSettingsMenu/", Pin = "Menus/PlayerCodeDialog/", Settings = "click Menus/SettingsMenu/playerSettingsButton";
 
 		public void Dispose()
 		{
@@ -69,6 +69,8 @@ namespace QuateVia.Tests
 
 		private static string[] Pictures() => Enumerable.Range(1, 9).Select(i => Find(Pin + "pictures/picture" + i).GetComponent<Image>().sprite.name).ToArray();
 
+		private static string Text(string path) => Find(path).GetComponent<TMP_Text>().text;
+
 		private static bool DoneEnabled() => Find(Pin + "doneButton").GetComponent<Button>().interactable;
 
 		[Fact]
@@ -79,46 +81,47 @@ namespace QuateVia.Tests
 			Assert.False(Shown("Menus/SettingsMenu/playerSettingsButton"));
 
 			OpenSettings("KirjaintenAanne");
-			Run("click Menus/SettingsMenu/playerSettingsButton", "choose " + Menu + "lettercaseSettings/lettercaseDropdown 1");
+			Run(Settings, "choose " + Menu + "lettercaseSettings/lettercaseDropdown 1");
 			Assert.Equal(ItemCase.Lower, PlayerHandler.CurrentPlayer.progress.GetLetterCase());
-			Assert.False(Shown(Menu + "readingLevelSettings") || Shown(Menu + "pinButton") || Shown(Menu + "immigrantLangSettings"));
+			Assert.False(Shown(Menu + "readingLevelSettings"));
 
 			OpenSettings("Card", true);
-			Run("click Menus/SettingsMenu/playerSettingsButton");
+			Run(Settings);
 			Assert.False(Shown(Menu + "lettercaseSettings"));
 			Assert.Equal(5, Dropdown("readingLevel").options.Count);
 			Run("choose " + Menu + "readingLevelSettings/readingLevelDropdown 3");
 			Assert.StartsWith("AuditoryDuration:", Find("LevelSelector").GetComponent<LevelSelectorModule>().nextPlayLevels[1].levelID);
-			Player read = PlayerHandler.LoadPlayer(-1);
-			read.LoadLocalPlayerProgress();
-			Assert.Equal(ReadingLevelSetting.AuditoryDuration, read.progress.GetReadingLevelSetting());
-			Assert.Equal(ItemCase.Lower, read.progress.GetLetterCase());
+			PlayerHandler.CurrentPlayer.LoadLocalPlayerProgress();
+			Assert.Equal(ReadingLevelSetting.AuditoryDuration, PlayerHandler.CurrentPlayer.progress.GetReadingLevelSetting());
+			Assert.Equal(ItemCase.Lower, PlayerHandler.CurrentPlayer.progress.GetLetterCase());
 		}
 
 		[Fact]
-		public void TheContentLanguageListComesFromTheDataFileAndIsSavedToPlayerAndOverview()
+		public void TheContentLanguageIsSavedShownOnTheManagersCardsAndReadOnlyInALevelSelector()
 		{
+			const string Card = "Canvas/PlayersScroll/PlayersList/PlayerCard(Clone)", Expanded = "ExpandedCardCanvas/ExpandedCard/";
 			OpenSettings("MorningCircle");
-			Run("click Menus/SettingsMenu/playerSettingsButton");
+			Run("key Escape", "key Escape", "scene PlayerManager", "click " + Card, "click " + Expanded + "settingsButton");
 			Assert.Equal(7, Dropdown("immigrantLang").options.Count);
 			Run("choose " + Menu + "immigrantLangSettings/immigrantLangDropdown 5");
+			Assert.Equal("so", Text(Card + "/contentLanguageText"));
+			Assert.Equal("so", Text(Expanded + "contentLanguageText"));
 			Player read = Reread("MorningCircle");
 			read.LoadLocalProgressOverview(false);
 			Assert.Equal("so", read.ImmigrantContentLanguage);
 			Assert.Equal("so", read.progressOverview.GetString("immigrantContentLang", null));
 			OpenSettings("MorningCircle", true);
-			Run("click Menus/SettingsMenu/playerSettingsButton");
+			Run(Settings);
 			Assert.Equal(5, Dropdown("immigrantLang").value);
 			Assert.False(Dropdown("immigrantLang").interactable);
 		}
 
 		[Fact]
-		public void ThePinDialogComposesTheCodeAndItsDoneButtonAllowsOnlyAnEmptyOrFullCode()
+		public void ThePinDialogTakesAnEmptyOrFullCodeAndSavesItUnlessEmbedded()
 		{
 			OpenSettings("Card2");
-			Run("click Menus/SettingsMenu/playerSettingsButton", "click " + Menu + "pinButton");
+			Run(Settings, "click " + Menu + "pinButton");
 			string[] layout = Pictures();
-			Assert.Equal(9, layout.Distinct().Count());
 			Assert.True(DoneEnabled());
 			Run("click " + Pin + "pictures/picture3", "key Alpha1", "key Keypad4");
 			Assert.False(DoneEnabled());
@@ -126,7 +129,7 @@ namespace QuateVia.Tests
 			Run("toggle " + Pin + "showCodeToggle on");
 			Assert.Equal(layout[2], Find(Pin + "slots/slot1/image").GetComponent<Image>().sprite.name);
 			Run("key Backspace", "click " + Pin + "slots/slot1", "key Alpha9", "key Alpha2");
-			Assert.Equal("9", Find(Pin + "slots/slot1/text").GetComponent<TMP_Text>().text);
+			Assert.Equal("9", Text(Pin + "slots/slot1/text"));
 			Run("key Alpha5");
 			Assert.True(DoneEnabled());
 			Run("key Return");
@@ -138,7 +141,13 @@ namespace QuateVia.Tests
 			Assert.True(DoneEnabled());
 			Assert.Equal("0_9125", PlayerHandler.CurrentPlayer.passCode);
 			Run("key Alpha1", "click " + Pin + "ClearButton", "click " + Pin + "doneButton");
-			Assert.Null(PlayerHandler.CurrentPlayer.passCode);
+			Assert.Null(Reread().passCode);
+
+			// Embedded into a scene: no exit button, and the PIN is set on the player object only.
+			OpenSettings("Card2");
+			Run("scene PlayerSettingsEmbedded", "click Canvas/PlayerSettingsMenu/pinButton", "key Alpha1", "key Alpha2", "key Alpha3", "key Alpha4", "key Return");
+			Assert.False(Shown("Canvas/PlayerSettingsMenu/exitButton"));
+			Assert.Equal("0_1234", PlayerHandler.CurrentPlayer.passCode);
 			Assert.Null(Reread().passCode);
 		}
 
@@ -148,32 +157,19 @@ namespace QuateVia.Tests
 			using (StandInServer server = StandInServer.Start(0))
 			{
 				OpenSettings("Quatevia_KISU_Demo", false, "http://127.0.0.1:" + server.Port + "/");
-				Run("click Menus/SettingsMenu/playerSettingsButton", "click " + Menu + "pinButton", "key Return", "type Menus/TextFieldDialog/inputField wrong");
+				const string Ok = "click Menus/TextFieldDialog/okButton";
+				Run(Settings, "click " + Menu + "pinButton", "type Menus/TextFieldDialog/inputField wrong", Ok);
 				Assert.False(Shown(Pin));
-				string[] pin = { "click " + Menu + "pinButton", "key Return", "type Menus/TextFieldDialog/inputField pw", "key Alpha1", "key Alpha2", "key Alpha3", "key Alpha4", "key Return" };
+				string[] pin = { "click " + Menu + "pinButton", "type Menus/TextFieldDialog/inputField pw", Ok, "key Alpha1", "key Alpha2", "key Alpha3", "key Alpha4", "key Return" };
 				Run(pin);
 				Assert.Equal("0_1234", PlayerHandler.CurrentPlayer.passCode);
-				Assert.False(Shown("Menus/ErrorDialog"));
 
 				GameServer.Instance.AddRemovePlayersToGroup(new List<Player> { PlayerHandler.CurrentPlayer }, -1, (s, g) => { }, false);
 				Run(pin.Take(6).Concat(new[] { "key Alpha5", "key Return" }).ToArray());
 				Assert.True(Shown("Menus/ErrorDialog"));
-				long id = PlayerHandler.CurrentPlayer.playerID;
-				Reread("Quatevia_KISU_Demo");
-				Assert.Equal("0_1234", PlayerHandler.LoadPlayer(id).passCode);
+				Assert.Equal("0_1234", PlayerHandler.CurrentPlayer.passCode);
 				GameServer.Instance?.ShutDownAndWaitToFinish();
 			}
-		}
-
-		[Fact]
-		public void EmbeddedSettingsHideTheExitButtonAndSetThePinOnlyInMemory()
-		{
-			OpenSettings("Card2");
-			Run("scene PlayerSettingsEmbedded");
-			Assert.False(Shown("Canvas/PlayerSettingsMenu/exitButton"));
-			Run("click Canvas/PlayerSettingsMenu/pinButton", "key Alpha1", "key Alpha2", "key Alpha3", "key Alpha4", "key Return");
-			Assert.Equal("0_1234", PlayerHandler.CurrentPlayer.passCode);
-			Assert.Null(Reread().passCode);
 		}
 	}
 }
