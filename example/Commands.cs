@@ -58,7 +58,8 @@ namespace QuateVia.Host
 			catch (FormatException e) { Say("bad argument: " + e.Message); return true; }
 			catch (ArgumentException e) { Say("bad argument: " + e.Message); return true; }
 			EngineHost.Step();
-			AwaitServers();
+			// A pressed key stays down for the command after it, so no more frames run here.
+			if (verb != "key") AwaitServers();
 			Report();
 			return true;
 		}

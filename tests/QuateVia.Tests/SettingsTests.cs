@@ -166,6 +166,7 @@ namespace QuateVia.Tests
 
 				GameServer.Instance.AddRemovePlayersToGroup(new List<Player> { PlayerHandler.CurrentPlayer }, -1, (s, g) => { }, false);
 				Run(pin.Take(6).Concat(new[] { "key Alpha5", "key Return" }).ToArray());
+				Commands.AwaitServers();
 				Assert.True(Shown("Menus/ErrorDialog"));
 				Assert.Equal("0_1234", PlayerHandler.CurrentPlayer.passCode);
 				GameServer.Instance?.ShutDownAndWaitToFinish();
