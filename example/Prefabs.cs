@@ -61,7 +61,9 @@ namespace QuateVia.Host
 			ResolutionButton resolution = Button("ResolutionButton", buttons).gameObject.AddComponent<ResolutionButton>();
 			resolution.GetComponent<Button>().onClick.AddListener(resolution.OnClick);
 			Button("FeedbackButton", buttons);
-			Button("infoButton", buttons);
+			MenuButton info = Button("infoButton", buttons).gameObject.AddComponent<MenuButton>();
+			info.menuName = "PlayerInfoSubmenu";
+			info.GetComponent<Button>().onClick.AddListener(info.OnClick);
 			Button("changePlayerButton", buttons).gameObject.SetActive(false);
 			UI<Image>("quitButtonIcon", Button("quitButton", buttons).transform).sprite = Icon("QuitIcon");
 			menu.mapSprite = Icon("MapIcon");
