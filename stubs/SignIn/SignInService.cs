@@ -1,7 +1,7 @@
 // Stand-in for the sign-in service, which is not part of the game: any account signs in with the
 // password it is given. The user ID is a stable number made from the account name, so the same
-// account finds its saved data on the next run, and the token names the account, as the stand-in
-// game server expects. Written for this project; compiled into the game.
+// account finds its saved data on the next run, and the token is the account's name, which the
+// stand-in game server takes as the account (and as its address for the shares sent to it). Written for this project; compiled into the game.
 namespace QuateVia.user
 {
 	public static class SignInService
@@ -18,7 +18,7 @@ namespace QuateVia.user
 			}
 			user.UserID = id + 1;
 			user.UserName = account;
-			user.AuthToken = "token-" + account;
+			user.AuthToken = account;
 			user.Password = password;
 		}
 	}
