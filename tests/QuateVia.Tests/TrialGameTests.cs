@@ -96,12 +96,13 @@ namespace QuateVia.Tests
 		public void DialogueGameRepeatsAWrongAnsweredTrialAndRecordsTheAnswersForThePlayer()
 		{
 			Player player = new Player(-7);
-			typeof(PlayerHandler).GetProperty("CurrentPlayer").GetSetMethod(true).Invoke(null, new object[] { player });
+			PlayerHandler.CurrentPlayer = player;
 			Run("scene DialogueGame", "wait 0.1");
 			Assert.Equal("Lue teksti ja valitse sopiva otsikko.", Text("DialogueGame/instructionsText"));
 			Assert.StartsWith("Kinkaju elää", Text("DialogueGame/dialogue/dialogueText"));
 			Assert.Equal("3", Text("DialogueGame/answers/Answer(Clone)[2]/answerNumberText"));
 
+			string wrongAnswer = Text("DialogueGame/answers/Answer(Clone)[0]/answerText");
 			Run("click DialogueGame/answers/Answer(Clone)[0]");
 			Assert.Equal(Color.red.ToString(), Commands.Find("DialogueGame/answers/Answer(Clone)[0]").GetComponent<Image>().color.ToString());
 			Assert.False(Commands.Find("DialogueGame/answers/Answer(Clone)[2]").GetComponent<Button>().interactable);
@@ -119,6 +120,7 @@ namespace QuateVia.Tests
 			ProtoMiniLog log = Serializer.Deserialize<ProtoMiniLog>(new MemoryStream(FileOperations.ReadBinaryFileBytesAuto(logs[0])));
 			Assert.Equal(new[] { false, true, true }, log.trials.ConvertAll(t => t.answerWasCorrect).ToArray());
 			Assert.Equal("Vastaan oikein", log.trials[2].target);
+			Assert.Equal(wrongAnswer, log.trials[0].answer);
 			Assert.InRange(log.levelTime, 5000, 10000);
 		}
 

@@ -200,12 +200,19 @@ namespace QuateVia.ingame
 			RecordAnswer(false);
 		}
 
+		/// <summary>
+		/// The object of the latest answer, whose item's text is recorded as the answer.
+		/// </summary>
+		private GameObject answeredObject;
+
 		private void RecordAnswer(bool correct)
 		{
 			TrialItem target = activeTrial.Items.Find(item => item.target);
 			ProtoMiniLogTrial logTrial = new ProtoMiniLogTrial();
 			logTrial.target = target != null ? target.PlainText : activeTrial.trialName;
 			logTrial.answerWasCorrect = correct;
+			BaseTrialObject answered = answeredObject != null ? answeredObject.GetComponent<BaseTrialObject>() : null;
+			logTrial.answer = answered != null && answered.Item != null ? answered.Item.PlainText : null;
 			logTrial.trialSelectableTime = Time.time - trialActiveTime;
 			miniLog.trials.Add(logTrial);
 		}
@@ -311,6 +318,7 @@ namespace QuateVia.ingame
 		/// </summary>
 		protected internal void CorrectClicked(GameObject gameItem, int score, bool playSound, Vector3 effectPosition)
 		{
+			answeredObject = gameItem;
 			RecordAnswer(true);
 			if (playSound)
 			{
@@ -325,6 +333,7 @@ namespace QuateVia.ingame
 		protected internal void WrongClicked(GameObject gameItem, bool playSound, Vector3 effectPosition)
 		{
 			UpdateTrialResult(false);
+			answeredObject = gameItem;
 			RecordItemMistake();
 			if (playSound)
 			{
