@@ -29,12 +29,12 @@ namespace QuateVia.Tests
 			Scenes.Start();
 			Player player = new Player(-7);
 			player.LoadLocalPlayerProgress();
-			typeof(PlayerHandler).GetProperty("CurrentPlayer").GetSetMethod(true).Invoke(null, new object[] { player });
+			PlayerHandler.CurrentPlayer = player;
 		}
 
 		public void Dispose()
 		{
-			typeof(PlayerHandler).GetProperty("CurrentPlayer").GetSetMethod(true).Invoke(null, new object[] { null });
+			PlayerHandler.CurrentPlayer = null;
 			EngineHost.Reset();
 			EngineHost.LogWriter = Console.Error;
 			Commands.Output = Console.Out;

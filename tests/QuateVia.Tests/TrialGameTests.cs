@@ -32,7 +32,7 @@ namespace QuateVia.Tests
 
 		public void Dispose()
 		{
-			typeof(PlayerHandler).GetProperty("CurrentPlayer").GetSetMethod(true).Invoke(null, new object[] { null });
+			PlayerHandler.CurrentPlayer = null;
 			EngineHost.Reset();
 			EngineHost.LogWriter = Console.Error;
 			Commands.Output = Console.Out;
