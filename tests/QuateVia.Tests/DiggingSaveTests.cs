@@ -11,36 +11,17 @@ namespace QuateVia.Tests
 {
 	/// <summary>The jobs of issue 13 through the host's Digging and SaveGame scenes.</summary>
 	[Collection("Engine")]
-	public class DiggingSaveTests : IDisposable
+	public class DiggingSaveTests : EngineTest
 	{
-		private readonly string dataFolder = Path.Combine(Path.GetTempPath(), "QuateViaDigSave_" + Guid.NewGuid().ToString("N"));
 
 		private string ContentFile => Path.Combine(dataFolder, "scenes", "SavedScene_content_SaveGame.save");
-
-		public void Dispose()
-		{
-			EngineHost.Reset();
-			EngineHost.LogWriter = Console.Error;
-			Commands.Output = Console.Out;
-			if (Directory.Exists(dataFolder)) Directory.Delete(dataFolder, true);
-		}
 
 		/// <summary>A fresh run of the host, then the scene.</summary>
 		private void Open(string scene)
 		{
-			Commands.Output = TextWriter.Null;
-			Scenes.Setup(new HostOptions { DataFolder = dataFolder });
-			EngineHost.LogWriter = TextWriter.Null;
-			Scenes.Start();
+			StartHost(new HostOptions());
 			Run("scene " + scene);
 		}
-
-		private static void Run(params string[] lines)
-		{
-			foreach (string line in lines) Assert.True(Commands.Run(line));
-		}
-
-		private static T Get<T>(string path) => Commands.Find(path).GetComponent<T>();
 
 		private static bool Thrown(string message) => EngineHost.Exceptions.Exists(e => e.Message == message);
 

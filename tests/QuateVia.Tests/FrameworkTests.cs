@@ -15,16 +15,12 @@ namespace QuateVia.Tests
 	/// The rules the game start and the menus rest on, run through Game on the engine stand-in.
 	/// </summary>
 	[Collection("Engine")]
-	public class FrameworkTests : IDisposable
+	public class FrameworkTests : EngineTest
 	{
-		private readonly string dataFolder = Path.Combine(Path.GetTempPath(), "QuateViaFrameworkTests_" + Guid.NewGuid().ToString("N"));
-
-		public void Dispose()
+		public override void Dispose()
 		{
 			Game.SetPaused(false, PauseCause.Menu);
-			EngineHost.Reset();
-			EngineHost.LogWriter = Console.Error;
-			if (Directory.Exists(dataFolder)) Directory.Delete(dataFolder, true);
+			base.Dispose();
 		}
 
 		/// <summary>

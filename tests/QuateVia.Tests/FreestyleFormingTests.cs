@@ -17,33 +17,20 @@ namespace QuateVia.Tests
 	/// <summary>FreestyleForming played on its test level through the host's scene and commands
 	/// (issue 12), and the content and known-word rules it rests on.</summary>
 	[Collection("Engine")]
-	public class FreestyleFormingTests : IDisposable
+	public class FreestyleFormingTests : EngineTest
 	{
-		private readonly string dataFolder = Path.Combine(Path.GetTempPath(), "QuateVia12_" + Guid.NewGuid().ToString("N"));
-
 		public FreestyleFormingTests()
 		{
-			Commands.Output = TextWriter.Null;
-			Scenes.Setup(new HostOptions { Edition = "Card2", DataFolder = dataFolder });
-			EngineHost.LogWriter = TextWriter.Null;
-			Scenes.Start();
+			StartHost(new HostOptions { Edition = "Card2" });
 			Player player = new Player(-7);
 			player.LoadLocalPlayerProgress();
 			PlayerHandler.CurrentPlayer = player;
 		}
 
-		public void Dispose()
+		public override void Dispose()
 		{
 			PlayerHandler.CurrentPlayer = null;
-			EngineHost.Reset();
-			EngineHost.LogWriter = Console.Error;
-			Commands.Output = Console.Out;
-			if (Directory.Exists(dataFolder)) Directory.Delete(dataFolder, true);
-		}
-
-		private static void Run(params string[] lines)
-		{
-			foreach (string line in lines) Assert.True(Commands.Run(line), line);
+			base.Dispose();
 		}
 
 		private static Color Colour(string path) => Commands.Find(path).GetComponent<Image>().color;
@@ -67,7 +54,7 @@ namespace QuateVia.Tests
 			const string hint = "FreestyleForming/hintWordsPanel/HintWord(Clone)[1]";
 			const string firstHolder = "FreestyleForming/sentencePanel/wordHolders/WordHolder(Clone)[0]";
 			Run("scene FreestyleForming", "wait 1");
-			Assert.Equal("**********!", Commands.Find("FreestyleForming/hintWordsPanel/HintWord(Clone)[0]/text").GetComponent<TMP_Text>().text);
+			Assert.Equal("**********!", Text("FreestyleForming/hintWordsPanel/HintWord(Clone)[0]/text"));
 			Assert.Equal("ha******", Commands.Find(hint + "/text").GetComponent<TMP_Text>().text);
 
 			Form("ha", "|");

@@ -25,31 +25,24 @@ namespace QuateVia.Tests
 	/// game server on a free loopback port, and the rules and error paths they rest on.
 	/// </summary>
 	[Collection("Engine")]
-	public class GameServerTests : IDisposable
+	public class GameServerTests : EngineTest
 	{
 		private delegate void Done(params object[] values);
 
-		private readonly string dataFolder = Path.Combine(Path.GetTempPath(), "QuateVia7_" + Guid.NewGuid().ToString("N"));
 		private readonly StandInServer server = StandInServer.Start(0);
 		private GameServer gs;
 		private User user;
 
-		public void Dispose()
+		public override void Dispose()
 		{
 			GameServer.Instance?.ShutDownAndWaitToFinish();
 			server.Dispose();
-			EngineHost.Reset();
-			EngineHost.LogWriter = Console.Error;
-			Commands.Output = Console.Out;
-			if (Directory.Exists(dataFolder)) Directory.Delete(dataFolder, true);
+			base.Dispose();
 		}
 
 		private void Start(string url = null)
 		{
-			Commands.Output = TextWriter.Null;
-			Scenes.Setup(new HostOptions { Edition = "KirjaintenAanne", DataFolder = dataFolder, Account = "anna", ServerURL = url ?? "http://127.0.0.1:" + server.Port + "/" });
-			EngineHost.LogWriter = TextWriter.Null;
-			Scenes.Start();
+			StartHost(new HostOptions { Edition = "KirjaintenAanne", Account = "anna", ServerURL = url ?? "http://127.0.0.1:" + server.Port + "/" });
 			gs = GameServer.Instance;
 			user = UserHandler.Instance.CurrentUser;
 			Call(done => gs.QueueNetworkCall(() => Loom.QueueOnMainThread(() => done())));
@@ -90,12 +83,12 @@ namespace QuateVia.Tests
 			SceneManager.LoadScene("PlayerSelector");
 			EngineHost.RunFrames(1);
 			Assert.True(GameModule.FindModule<PlayerSelector>().MustWaitForPlayerLoad());
-			Assert.False(HostJobTests.Find("Canvas/PlayerManagerButton").GetComponent<Button>().interactable);
+			Assert.False(Find("Canvas/PlayerManagerButton").GetComponent<Button>().interactable);
 			Commands.AwaitServers();
 			Assert.Equal(2, GameModule.FindModule<PlayerSelector>().UpdateSearchTerm("", false));
 			Assert.NotNull(Commands.Find("Canvas/PlayerList/Eero"));
-			Assert.True(HostJobTests.Find("Canvas/PlayerManagerButton").GetComponent<Button>().interactable);
-			Assert.Equal("anna", HostJobTests.Find("Canvas/LoggedUserName/userName").GetComponent<TMPro.TMP_Text>().text);
+			Assert.True(Find("Canvas/PlayerManagerButton").GetComponent<Button>().interactable);
+			Assert.Equal("anna", Find("Canvas/LoggedUserName/userName").GetComponent<TMPro.TMP_Text>().text);
 		}
 
 		[Fact]

@@ -14,67 +14,26 @@ using Xunit;
 
 namespace QuateVia.Tests
 {
-	/// <summary>The tests that drive the engine stand-in share its static state: none run in parallel.</summary>
-	[CollectionDefinition("Engine", DisableParallelization = true)]
-	public class EngineCollection
-	{
-	}
-
 	/// <summary>
 	/// The jobs of issue 3, run through the game's own code as the host joins it: the host's scenes
 	/// and prefabs, the game started from Boot, and the host's commands.
 	/// </summary>
 	[Collection("Engine")]
-	public class HostJobTests : IDisposable
+	public class HostJobTests : EngineTest
 	{
-		private readonly string dataFolder = Path.Combine(Path.GetTempPath(), "QuateViaHostJobTests_" + Guid.NewGuid().ToString("N"));
 		private readonly StringWriter log = new StringWriter();
 
-		public void Dispose()
+		public override void Dispose()
 		{
 			// A progress dialog left open would keep its Escape handler in GInput's static stack.
 			ProgressDialogUI.CloseProgressDialog();
-			EngineHost.Reset();
-			EngineHost.LogWriter = Console.Error;
-			Commands.Output = Console.Out;
-			if (Directory.Exists(dataFolder)) Directory.Delete(dataFolder, true);
+			base.Dispose();
 		}
 
 		private void Start(string edition = "KirjaintenAanne", float dpi = -1f)
 		{
-			Commands.Output = TextWriter.Null;
-			Scenes.Setup(new HostOptions { Edition = edition, DataFolder = dataFolder, Dpi = dpi });
-			EngineHost.LogWriter = log;
-			Scenes.Start();
+			StartHost(new HostOptions { Edition = edition, Dpi = dpi }, log);
 		}
-
-		/// <summary>Runs host commands; each must have acted.</summary>
-		internal static void Run(params string[] lines)
-		{
-			foreach (string line in lines)
-			{
-				StringWriter output = new StringWriter();
-				Commands.Output = output;
-				Assert.True(Commands.Run(line));
-				Assert.DoesNotContain("cannot ", output.ToString());
-				Assert.DoesNotContain("bad argument", output.ToString());
-			}
-		}
-
-		internal static GameObject Find(string path)
-		{
-			GameObject g = Commands.Find(path);
-			Assert.True(g != null, "no object " + path);
-			return g;
-		}
-
-		internal static bool Shown(string path)
-		{
-			GameObject g = Commands.Find(path);
-			return g != null && g.activeInHierarchy;
-		}
-
-		private static T Get<T>(string path) => Find(path).GetComponent<T>();
 
 		private static float Gain(string parameter)
 		{

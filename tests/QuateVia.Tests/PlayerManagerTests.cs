@@ -15,38 +15,31 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using static QuateVia.Tests.HostJobTests;
 using F = PlayerManagerSort.SortField;
 
 namespace QuateVia.Tests
 {
 	/// <summary>Issue 9's jobs through the host's PlayerManager scene, local and online, and their rules.</summary>
 	[Collection("Engine")]
-	public class PlayerManagerTests : IDisposable
+	public class PlayerManagerTests : EngineTest
 	{
-		private readonly string dataFolder = Path.Combine(Path.GetTempPath(), "QuateVia9_" + Guid.NewGuid().ToString("N"));
 		private StandInServer server;
 		private const string L = "Canvas/PlayersScroll/PlayersList/", C = L + "PlayerCard(Clone)", G = L + "GroupCard(Clone)", A = "Canvas/actionPanel/",
 			Y = "click Menus/ConfirmDialog/yesButton", S = "Menus/ShareDialog/", X = "ExpandedCardCanvas/ExpandedCard/";
 
-		public void Dispose()
+		public override void Dispose()
 		{
 			PlayerDataSaver.Instance.SaveToDisk();
 			GameServer.Instance?.ShutDownAndWaitToFinish();
 			server?.Dispose();
-			EngineHost.Reset();
-			EngineHost.LogWriter = Console.Error;
-			Commands.Output = Console.Out;
-			if (Directory.Exists(dataFolder)) Directory.Delete(dataFolder, true);
+			base.Dispose();
 		}
 
 		/// <summary>The first start makes Anna, Bertta, Cecilia and the archived Daniel (on the server, online).</summary>
 		private void Start(string edition = "MeetFrequencies_1", string account = null)
 		{
 			bool first = !Directory.Exists(dataFolder);
-			Scenes.Setup(new HostOptions { Edition = edition, DataFolder = dataFolder, Account = account, Password = "secret", ServerURL = server != null ? "http://127.0.0.1:" + server.Port + "/" : null });
-			EngineHost.LogWriter = TextWriter.Null;
-			Scenes.Start();
+			StartHost(new HostOptions { Edition = edition, Account = account, Password = "secret", ServerURL = server != null ? "http://127.0.0.1:" + server.Port + "/" : null });
 			if (!first) return;
 			PlayerGroup all = UserHandler.Instance.CurrentUser.LoadDefaultGroup(), archived = UserHandler.Instance.CurrentUser.LoadArchivedGroup();
 			for (int i = 0; i < 4; i++)
@@ -76,8 +69,6 @@ namespace QuateVia.Tests
 		}
 
 		private static string T(int card) => "click " + C + "[" + card + "]/selectionToggle";
-
-		private static string Text(string path) => Find(path).GetComponent<TMP_Text>().text;
 
 		private static bool Interactable(string path) => Find(path).GetComponent<Selectable>().interactable;
 

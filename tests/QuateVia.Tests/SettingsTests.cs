@@ -12,7 +12,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using static QuateVia.Tests.HostJobTests;
 
 namespace QuateVia.Tests
 {
@@ -20,18 +19,9 @@ namespace QuateVia.Tests
 	/// The jobs of issue 10 through the host's menus, for player Anna chosen in the player selector.
 	/// </summary>
 	[Collection("Engine")]
-	public class SettingsTests : IDisposable
+	public class SettingsTests : EngineTest
 	{
-		private readonly string dataFolder = Path.Combine(Path.GetTempPath(), "QuateVia10_" + Guid.NewGuid().ToString("N"));
 		private const string Menu = "Menus/PlayerSettingsMenu/", Pin = "Menus/PlayerCodeDialog/", Settings = "click Menus/SettingsMenu/playerSettingsButton";
-
-		public void Dispose()
-		{
-			EngineHost.Reset();
-			EngineHost.LogWriter = Console.Error;
-			Commands.Output = Console.Out;
-			if (Directory.Exists(dataFolder)) Directory.Delete(dataFolder, true);
-		}
 
 		/// <summary>Starts the edition with player Anna, chooses her and opens the settings menu.</summary>
 		private void OpenSettings(string edition, bool inLevelSelector = false, string server = null)
@@ -58,18 +48,13 @@ namespace QuateVia.Tests
 		/// <summary>Starts the edition anew; Anna as read from the disk, or null.</summary>
 		private Player Reread(string edition = "Card2", string server = null)
 		{
-			Commands.Output = TextWriter.Null;
-			Scenes.Setup(new HostOptions { Edition = edition, DataFolder = dataFolder, ServerURL = server, Account = server == null ? null : "teacher", Password = "pw" });
-			EngineHost.LogWriter = TextWriter.Null;
-			Scenes.Start();
+			StartHost(new HostOptions { Edition = edition, ServerURL = server, Account = server == null ? null : "teacher", Password = "pw" });
 			return PlayerHandler.LoadPlayer(-1);
 		}
 
 		private static TMP_Dropdown Dropdown(string section) => Find(Menu + section + "Settings/" + section + "Dropdown").GetComponent<TMP_Dropdown>();
 
 		private static string[] Pictures() => Enumerable.Range(1, 9).Select(i => Find(Pin + "pictures/picture" + i).GetComponent<Image>().sprite.name).ToArray();
-
-		private static string Text(string path) => Find(path).GetComponent<TMP_Text>().text;
 
 		private static bool DoneEnabled() => Find(Pin + "doneButton").GetComponent<Button>().interactable;
 

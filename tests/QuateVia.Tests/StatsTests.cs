@@ -18,13 +18,12 @@ namespace QuateVia.Tests
 {
 	/// <summary>The jobs of issue 8 over minilogs written with the game's own classes, and their rules.</summary>
 	[Collection("Engine")]
-	public class StatsTests : IDisposable
+	public class StatsTests : EngineTest
 	{
 		private class Selector : BaseLevelSelector
 		{
 		}
 
-		private readonly string dataFolder = Path.Combine(Path.GetTempPath(), "QuateViaStatsTests_" + Guid.NewGuid().ToString("N"));
 		private long nextID = -1;
 
 		public StatsTests()
@@ -36,13 +35,11 @@ namespace QuateVia.Tests
 			GameLevels.CreateInstance();
 		}
 
-		public void Dispose()
+		public override void Dispose()
 		{
 			PlayerDataSaver.Instance.SaveToDisk();
 			PlayerHandler.CurrentPlayer = null;
-			EngineHost.Reset();
-			EngineHost.LogWriter = Console.Error;
-			if (Directory.Exists(dataFolder)) Directory.Delete(dataFolder, true);
+			base.Dispose();
 		}
 
 		private Player NewPlayer(GameID edition = GameID.Card2)

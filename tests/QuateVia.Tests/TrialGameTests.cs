@@ -18,39 +18,18 @@ namespace QuateVia.Tests
 	/// <summary>The trial games of issue 11 played on their test levels through the host's scenes and
 	/// commands, and the content rules they rest on.</summary>
 	[Collection("Engine")]
-	public class TrialGameTests : IDisposable
+	public class TrialGameTests : EngineTest
 	{
-		private readonly string dataFolder = Path.Combine(Path.GetTempPath(), "QuateViaTrialGameTests_" + Guid.NewGuid().ToString("N"));
-
 		public TrialGameTests()
 		{
-			Commands.Output = TextWriter.Null;
-			Scenes.Setup(new HostOptions { Edition = "Card2", DataFolder = dataFolder });
-			EngineHost.LogWriter = TextWriter.Null;
-			Scenes.Start();
+			StartHost(new HostOptions { Edition = "Card2" });
 		}
 
-		public void Dispose()
+		public override void Dispose()
 		{
 			PlayerHandler.CurrentPlayer = null;
-			EngineHost.Reset();
-			EngineHost.LogWriter = Console.Error;
-			Commands.Output = Console.Out;
-			if (Directory.Exists(dataFolder)) Directory.Delete(dataFolder, true);
+			base.Dispose();
 		}
-
-		private static void Run(params string[] lines)
-		{
-			foreach (string line in lines) Assert.True(Commands.Run(line));
-		}
-
-		private static bool Shown(string path)
-		{
-			GameObject g = Commands.Find(path);
-			return g != null && g.activeInHierarchy;
-		}
-
-		private static string Text(string path) => Commands.Find(path).GetComponent<TMP_Text>().text;
 
 		private static void WaitFor(string path)
 		{

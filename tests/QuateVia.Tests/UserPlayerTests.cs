@@ -12,7 +12,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
-using static QuateVia.Tests.HostJobTests;
 
 namespace QuateVia.Tests
 {
@@ -21,24 +20,11 @@ namespace QuateVia.Tests
 	/// made by the game's own classes, and the rules they rest on.
 	/// </summary>
 	[Collection("Engine")]
-	public class UserPlayerTests : IDisposable
+	public class UserPlayerTests : EngineTest
 	{
-		private readonly string dataFolder = Path.Combine(Path.GetTempPath(), "QuateVia6_" + Guid.NewGuid().ToString("N"));
-
-		public void Dispose()
-		{
-			EngineHost.Reset();
-			EngineHost.LogWriter = Console.Error;
-			Commands.Output = Console.Out;
-			if (Directory.Exists(dataFolder)) Directory.Delete(dataFolder, true);
-		}
-
 		private void Start(string account = null)
 		{
-			Commands.Output = TextWriter.Null;
-			Scenes.Setup(new HostOptions { Edition = "KirjaintenAanne", DataFolder = dataFolder, Account = account, Password = "secret" });
-			EngineHost.LogWriter = TextWriter.Null;
-			Scenes.Start();
+			StartHost(new HostOptions { Edition = "KirjaintenAanne", Account = account, Password = "secret" });
 		}
 
 		/// <summary>Players Anna, Antti and Bertta in the default group; group 5 holds Bertta, and
