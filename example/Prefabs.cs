@@ -34,7 +34,6 @@ namespace QuateVia.Host
 			EngineHost.RegisterPrefab("PlayerCodeDialog", PlayerCodeDialog);
 			EngineHost.RegisterResource("ContentLanguages", ContentLanguages);
 			EngineHost.RegisterScene("PlayerSettingsEmbedded", EmbeddedPlayerSettings);
-			EngineHost.RegisterScene("LevelSelector", LevelSelector);
 			RegisterPlayerManagerPrefabs();
 		}
 

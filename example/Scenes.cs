@@ -1,13 +1,14 @@
 // The host's scenes: the reflection helper that fills a component's serialized fields with child
-// objects, and the builders of the scenes Boot, PlayerSelector and the host-only Test scene. Each
-// scene holds just the objects its scripts look up or bind; buttons are wired as Unity's inspector
-// would. Written for this project.
+// objects, and the builders of the scenes Boot, PlayerSelector, GameMapScene and the host-only Test
+// scene. Each scene holds just the objects its scripts look up or bind; buttons are wired as
+// Unity's inspector would. Written for this project.
 using System;
 using System.Collections;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
 using Prime31.GoKitLite;
+using QuateVia.levelselector;
 using QuateVia.playerselector;
 using QuateVia.sound;
 using QuateVia.ui.menus;
@@ -43,8 +44,7 @@ namespace QuateVia.Host
 			EngineHost.RegisterScene("MinimalPairDemo", MinimalPairDemoScene);
 			EngineHost.RegisterScene("DialogueGame", DialogueGameScene);
 			EngineHost.RegisterScene("FreestyleForming", FreestyleFormingScene);
-			// The map where a finished level lands; its level selector comes with the level lists.
-			EngineHost.RegisterScene(SceneName.GameMapScene.ToString(), () => { });
+			EngineHost.RegisterScene(SceneName.GameMapScene.ToString(), GameMapScene);
 			RegisterPlayerManagerScenes();
 			// Scenes still without their objects: the player creation scenes.
 			foreach (SceneName empty in new[] { SceneName.LootBoxScreen, SceneName.CardProjectUserRegistrationScreen })
@@ -162,8 +162,8 @@ namespace QuateVia.Host
 		/// <summary>
 		/// The player selector: its module with the player list and its entry model (a button with
 		/// a Name text), the search field with its error mark and shake, the group list, the user
-		/// name panel, the new player and player manager buttons, the title logo, and the buttons
-		/// of the menus: exit, sound, resolution, and the volume panel.
+		/// name panel with its connection warning, the new player and player manager buttons, the
+		/// title logo, and the buttons of the menus: exit, sound, resolution, and the volume panel.
 		/// </summary>
 		static void PlayerSelector()
 		{
@@ -197,7 +197,8 @@ namespace QuateVia.Host
 			changed.AddListener(selector.PlayerGroupChanged);
 			Bind(groups, "onPlayerGroupChanged", changed);
 			groupsObject.SetActive(true);
-			Fill(UI<LoggedUserName>("LoggedUserName", canvas));
+			LoggedUserName loggedUser = Fill(UI<LoggedUserName>("LoggedUserName", canvas));
+			loggedUser.warnings.warning.AddComponent<TextMeshProUGUI>().text = "No connection to the game server";
 			NewPlayerButton newPlayer = Button("NewPlayerButton", canvas).gameObject.AddComponent<NewPlayerButton>();
 			newPlayer.GetComponent<Button>().onClick.AddListener(newPlayer.OnClick);
 			Button manager = Button("PlayerManagerButton", canvas);
@@ -219,6 +220,22 @@ namespace QuateVia.Host
 			Fill(volumes);
 			Button("SaveButton", panel.transform, volumes.Save);
 			Button("CloseButton", panel.transform, () => panel.SetActive(false));
+		}
+
+		/// <summary>The map, where a chosen player goes and a finished level lands: the level
+		/// selector with its level list and entry model (a button with a Name text), and a button
+		/// that opens its pause menu.</summary>
+		static void GameMapScene()
+		{
+			LevelSelector selector = new GameObject("LevelSelector").AddComponent<LevelSelector>();
+			Transform canvas = UI<Canvas>("Canvas", null).transform;
+			selector.levelList = UI("LevelList", canvas).transform;
+			selector.levelEntryModel = Button("LevelEntry", canvas).gameObject;
+			UI<TextMeshProUGUI>("Name", selector.levelEntryModel.transform);
+			selector.levelEntryModel.SetActive(false);
+			MenuButton pause = Button("PauseButton", canvas).gameObject.AddComponent<MenuButton>();
+			pause.menuName = "LevelSelectorPauseMenu";
+			pause.GetComponent<Button>().onClick.AddListener(pause.OnClick);
 		}
 
 		/// <summary>

@@ -1,12 +1,10 @@
 // The host's settings prefabs: the settings menu, the player settings menu (a menu, or embedded in
 // the host-only scene PlayerSettingsEmbedded), the PIN dialog with its picture collection, the
-// ContentLanguages asset read from 001_QuateVia/Resources/ContentLanguages.txt, and the host-only
-// LevelSelector scene that opens the settings inside a level selector.
+// ContentLanguages asset read from 001_QuateVia/Resources/ContentLanguages.txt.
 // Buttons are wired as Unity's inspector would. Written for this project.
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using QuateVia.levelselector;
 using QuateVia.player;
 using QuateVia.ui.menus;
 using TMPro;
@@ -125,28 +123,6 @@ namespace QuateVia.Host
 			PlayerSettingsMenu menu = PlayerSettingsMenu(true).GetComponent<PlayerSettingsMenu>();
 			menu.transform.SetParent(canvas, false);
 			canvas.gameObject.AddComponent<EmbeddingScene>().menu = menu;
-		}
-
-		/// <summary>Host-only scene: a level selector module and a button that opens its pause menu.</summary>
-		static void LevelSelector()
-		{
-			new GameObject("LevelSelector").AddComponent<LevelSelectorModule>();
-			MenuButton pause = Button("PauseButton", UI<Canvas>("Canvas", null).transform).gameObject.AddComponent<MenuButton>();
-			pause.menuName = "LevelSelectorPauseMenu";
-			pause.GetComponent<Button>().onClick.AddListener(pause.OnClick);
-		}
-	}
-
-	/// <summary>Stands in for the edition's level selector, which the game's scripts lack: the
-	/// game's BaseLevelSelector, with its next levels logged whenever it builds them.</summary>
-	public class LevelSelectorModule : BaseLevelSelector
-	{
-		void Start() => RecreateNextPlayLevels();
-
-		public override void RecreateNextPlayLevels()
-		{
-			base.RecreateNextPlayLevels();
-			Debug.Log("next levels: " + string.Join(", ", nextPlayLevels.ConvertAll(l => l.levelID)));
 		}
 	}
 

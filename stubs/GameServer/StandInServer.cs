@@ -378,7 +378,10 @@ namespace QuateVia.GameServerStandIn
 						KeyValuePair<string, byte[]> log = new KeyValuePair<string, byte[]>(request.GetNextParameter<string>(), request.GetNextParameter<byte[]>());
 						player.logs.RemoveAll(l => l.Key == log.Key);
 						player.logs.Add(log);
-						player.latestLog = Now();
+						// A log is named after the time it was written, in ticks.
+						long written = long.Parse(Path.GetFileNameWithoutExtension(log.Key));
+						if (written > player.latestLog.Ticks)
+							player.latestLog = new DateTime(written, DateTimeKind.Utc);
 					}
 					return Reply(ZalnenorStatusCode.OK);
 				}

@@ -75,7 +75,7 @@ namespace QuateVia.Tests
 		}
 
 		[Fact]
-		public void ASignedInUsersSelectorListsThePlayersFromTheServerAndThePlayerManagerButtonWaitsForThem()
+		public void ASignedInUsersSelectorListsThePlayersFromTheServerWithoutAWarningAndThePlayerManagerButtonWaitsForThem()
 		{
 			Start();
 			Register("Aino");
@@ -89,6 +89,7 @@ namespace QuateVia.Tests
 			Assert.NotNull(Commands.Find("Canvas/PlayerList/Eero"));
 			Assert.True(Find("Canvas/PlayerManagerButton").GetComponent<Button>().interactable);
 			Assert.Equal("anna", Find("Canvas/LoggedUserName/userName").GetComponent<TMPro.TMP_Text>().text);
+			Assert.False(Shown("Canvas/LoggedUserName/warnings/warning"));
 		}
 
 		[Fact]
@@ -201,7 +202,7 @@ namespace QuateVia.Tests
 		}
 
 		[Fact]
-		public void MinilogsAreSentToTheSynchedFolderAndDownloadedBack()
+		public void MinilogsAreSentToTheSynchedFolderAndDownloadedBackOnlyWhenTheServerHasNewer()
 		{
 			Start();
 			Player anna = Register("Anna");
@@ -220,7 +221,8 @@ namespace QuateVia.Tests
 			Assert.Equal("log 2", File.ReadAllText(Path.Combine(synched.FullName, "2000.minilog")));
 			Assert.Equal(3000, anna.LatestDownloadedMinilog.Ticks);
 
-			anna.LatestMinilogOnServer = anna.LatestDownloadedMinilog;
+			// The server's latest log is the newest log's own time, so after the profile update all is here.
+			Call(done => gs.UpdatePlayerProfiles(new List<Player> { anna }, (s, p) => done(s)));
 			Assert.Equal(Code.NoNeedToDownloadLogs, Call(done => gs.GetLogs(anna, "3", (s, p, cursor) => done(s)))[0]);
 		}
 
@@ -276,7 +278,7 @@ namespace QuateVia.Tests
 		}
 
 		[Fact]
-		public void CallsAnswerNoConnectionWhenNothingListens()
+		public void CallsAnswerNoConnectionWhenNothingListensAndTheSelectorWarns()
 		{
 			int port = server.Port;
 			server.Dispose();
@@ -284,6 +286,7 @@ namespace QuateVia.Tests
 			Assert.Equal(Code.NoConnection, Call(done => gs.AddPlayerGroup("Class 1", (s, name, id) => done(s)))[0]);
 			Assert.Equal(Code.NoConnection, Call(done => gs.getUserSettings(user, (s, data) => done(s)))[0]);
 			Assert.False(GameServer.ConnectionAvailable);
+			Assert.True(Shown("Canvas/LoggedUserName/warnings/warning"));
 			Assert.Equal(Code.NoConnection, Call(done => gs.GetPlayerToken(user, (s, u) => done(s)))[0]);
 		}
 	}

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using QuateVia.avatar;
 using QuateVia.connection;
@@ -106,7 +107,7 @@ namespace QuateVia.Tests
 		}
 
 		[Fact]
-		public void SelectionAndItsButtonsFollowTheCountArchivingAsksFirstAndTheArchiveTabUndoesIt()
+		public void SelectionAndItsButtonsFollowTheCountArchivingAsksFirstHidesFromTheSelectorAndTheArchiveTabUndoesIt()
 		{
 			Start();
 			Run("scene PlayerManager");
@@ -126,12 +127,16 @@ namespace QuateVia.Tests
 				"click " + A + "archiveButton", Y, "wait 0.5");
 			Assert.Equal(new[] { "Bertta", "Cecilia" }, Names());
 			Assert.Equal(new long[] { -4, -1 }, UserHandler.Instance.CurrentUser.LoadArchivedGroup().playerIDs);
-			Run("click Canvas/ArchiveTab");
+			Run("scene PlayerSelector");
+			Assert.Equal(new[] { false, true, false }, new[] { "Anna", "Bertta", "Daniel" }.Select(n => Commands.Find("Canvas/PlayerList/" + n) != null));
+			Run("scene PlayerManager", "click Canvas/ArchiveTab");
 			Assert.Equal(new[] { "Anna", "Daniel" }, Names());
 			const string V = "click Canvas/archiveViewActionPanel/archiveViewActionButtons/";
 			Run(V + "selectAllButton(Clone)", V + "unarchiveButton", "wait 0.5", "click Canvas/PlayersTab");
 			Assert.Empty(UserHandler.Instance.CurrentUser.LoadArchivedGroup().playerIDs);
 			Assert.Equal(4, Names().Count);
+			Run("scene PlayerSelector");
+			Assert.NotNull(Commands.Find("Canvas/PlayerList/Anna"));
 
 			// The old archive file fills an empty archived group.
 			File.WriteAllLines(DataStorage.Instance.GetUserGameFile(0, "ArchivedPlayers").FullName, new[] { "-2", "x", "-2", "-3" });

@@ -41,8 +41,9 @@ namespace QuateVia.Tests
 				all.AddPlayer(anna);
 				all.SaveToFile();
 			}
-			Run("scene PlayerSelector", "click Canvas/PlayerList/Anna", inLevelSelector ? "scene LevelSelector" : "scene Test",
-				inLevelSelector ? "click Canvas/PauseButton" : "click Canvas/LevelSelectorPauseMenuButton", "click Menus/LevelSelectorPauseMenu/buttons/SettingsButton");
+			Run("scene PlayerSelector", "click Canvas/PlayerList/Anna");
+			if (!inLevelSelector) Run("scene Test");
+			Run(inLevelSelector ? "click Canvas/PauseButton" : "click Canvas/LevelSelectorPauseMenuButton", "click Menus/LevelSelectorPauseMenu/buttons/SettingsButton");
 		}
 
 		/// <summary>Starts the edition anew; Anna as read from the disk, or null.</summary>
@@ -75,7 +76,7 @@ namespace QuateVia.Tests
 			Assert.False(Shown(Menu + "lettercaseSettings"));
 			Assert.Equal(5, Dropdown("readingLevel").options.Count);
 			Run("choose " + Menu + "readingLevelSettings/readingLevelDropdown 3");
-			Assert.StartsWith("AuditoryDuration:", Find("LevelSelector").GetComponent<LevelSelectorModule>().nextPlayLevels[1].levelID);
+			Assert.StartsWith("AuditoryDuration:", Get<levelselector.LevelSelector>("LevelSelector").nextPlayLevels[1].levelID);
 			PlayerHandler.CurrentPlayer.LoadLocalPlayerProgress();
 			Assert.Equal(ReadingLevelSetting.AuditoryDuration, PlayerHandler.CurrentPlayer.progress.GetReadingLevelSetting());
 			Assert.Equal(ItemCase.Lower, PlayerHandler.CurrentPlayer.progress.GetLetterCase());

@@ -16,7 +16,8 @@ using Xunit;
 namespace QuateVia.Tests
 {
 	/// <summary>The trial games of issue 11 played on their test levels through the host's scenes and
-	/// commands, and the content rules they rest on.</summary>
+	/// commands, a level of the levels file played from the map (issue 16), and the content rules they
+	/// rest on.</summary>
 	[Collection("Engine")]
 	public class TrialGameTests : EngineTest
 	{
@@ -101,6 +102,32 @@ namespace QuateVia.Tests
 			Assert.Equal("Vastaan oikein", log.trials[2].target);
 			Assert.Equal(wrongAnswer, log.trials[0].answer);
 			Assert.InRange(log.levelTime, 5000, 10000);
+		}
+
+		[Fact]
+		public void AChosenPlayerPlaysALevelOfTheFileFromTheMapAndIsBackThereWithTheLevelRecorded()
+		{
+			Player anna = new Player(-1) { playerName = "Anna" };
+			PlayerHandler.SavePlayerToDisk(anna);
+			PlayerGroup all = user.UserHandler.Instance.CurrentUser.LoadDefaultGroup();
+			all.AddPlayer(anna);
+			all.SaveToFile();
+			Run("scene PlayerSelector", "click Canvas/PlayerList/Anna", "click Canvas/LevelList/Letters:A I O", "wait 1");
+			Assert.Equal("A a", Text("DialogueGame/dialogue/dialogueText"));
+			Run("key Alpha1", "wait 2", "key Alpha2", "wait 2", "key Alpha2", "wait 3");
+			Assert.Equal("GameMapScene", SceneManager.GetActiveScene().name);
+			anna = PlayerHandler.CurrentPlayer;
+			Assert.True(anna.playedLevels.IsPassed("Letters:A I O"));
+			Assert.Equal("Letters:A I O", anna.MiniLogs.ReadMiniLogs()[0].levelID);
+			Assert.Equal("Letters:U E S", Find("Canvas/LevelList").transform.GetChild(0).name);
+		}
+
+		[Fact]
+		public void TheMapOffersNoLevelsWithoutAPlayer()
+		{
+			Run("scene GameMapScene");
+			Assert.Equal(0, Find("Canvas/LevelList").transform.childCount);
+			Assert.Empty(EngineHost.Exceptions);
 		}
 
 		[Fact]

@@ -155,6 +155,17 @@ namespace QuateVia.Tests
 		}
 
 		[Fact]
+		public void TheTimeAChosenPlayerPlaysIsShownOnTheExpandedCardAndKeptForTheNextRun()
+		{
+			Start();
+			MakeUserData();
+			Run("scene PlayerSelector", "click Canvas/PlayerList/Anna", "wait 100", "scene PlayerSelector");
+			Start();
+			Run("scene PlayerManager", "click Canvas/PlayersScroll/PlayersList/PlayerCard(Clone)", "wait 0.5");
+			Assert.Equal("2m", Text("ExpandedCardCanvas/ExpandedCard/playTimeText"));
+		}
+
+		[Fact]
 		public void GroupRightsCoverTheDefaultAndArchivedGroupsAndOnlyTheGroupsGranted()
 		{
 			Start();

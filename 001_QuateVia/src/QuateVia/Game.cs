@@ -78,11 +78,19 @@ namespace QuateVia
 		/// </summary>
 		public void ActivateModule(SceneName scene)
 		{
+			ActivateModule(scene.ToString());
+		}
+
+		/// <summary>
+		/// As ActivateModule(SceneName), for a scene by its name, such as a trial game's.
+		/// </summary>
+		public void ActivateModule(string scene)
+		{
 			GameModule current = GameModule.FindModule();
 			if (current != null && !current.ExitModule()) return;
 
 			MenuManager.Instance.CloseAllMenus();
-			SceneManager.LoadScene(scene.ToString());
+			SceneManager.LoadScene(scene);
 		}
 
 		private void Awake()

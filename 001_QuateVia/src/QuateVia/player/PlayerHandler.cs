@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using QuateVia.avatar;
 using QuateVia.files;
+using UnityEngine;
 
 namespace QuateVia.player
 {
@@ -18,10 +19,32 @@ namespace QuateVia.player
 		private static readonly Dictionary<long, Player> loadedPlayers = new Dictionary<long, Player>();
 		private static DataStorage loadedFrom;
 
+		private static Player currentPlayer;
+		private static float chosenAt;
+
 		/// <summary>
-		/// The player who is playing, or null; the player selector chooses the player.
+		/// The player who is playing, or null; the player selector chooses the player. The real
+		/// time until another player is chosen, or none, is added to the player's play time.
 		/// </summary>
-		public static Player CurrentPlayer { get; internal set; }
+		public static Player CurrentPlayer
+		{
+			get { return currentPlayer; }
+			internal set
+			{
+				// A player of an earlier data storage (an earlier start of the game) is not saved.
+				if (currentPlayer != null && loadedFrom == DataStorage.Instance)
+				{
+					if (currentPlayer.progressOverview == null)
+					{
+						currentPlayer.LoadLocalProgressOverview(false);
+					}
+					currentPlayer.progressOverview.totalPlayTime += (long)((Time.realtimeSinceStartup - chosenAt) * 1000f);
+					currentPlayer.progressOverview.SaveToDisk(currentPlayer.playerID);
+				}
+				currentPlayer = value;
+				chosenAt = Time.realtimeSinceStartup;
+			}
+		}
 
 		/// <summary>
 		/// Loads the player from local storage, or returns null when it is not there.
@@ -34,7 +57,7 @@ namespace QuateVia.player
 				{
 					loadedPlayers.Clear();
 					loadedFrom = DataStorage.Instance;
-					CurrentPlayer = null;
+					currentPlayer = null;
 				}
 				Player player;
 				if (loadedPlayers.TryGetValue(playerID, out player))

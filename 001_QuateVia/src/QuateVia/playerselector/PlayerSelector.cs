@@ -11,7 +11,8 @@ namespace QuateVia.playerselector
 {
 	/// <summary>
 	/// The module of the player selector scene, which lists the players of the user's current group
-	/// to choose from. A signed-in user's groups and players are loaded from the server first.
+	/// to choose from, except the archived ones. A signed-in user's groups and players are loaded
+	/// from the server first.
 	/// </summary>
 	public class PlayerSelector : GameModule
 	{
@@ -32,6 +33,8 @@ namespace QuateVia.playerselector
 
 		private void Start()
 		{
+			// Back in the selector, nobody plays until a player is chosen.
+			PlayerHandler.CurrentPlayer = null;
 			if (UserHandler.Instance.CurrentUser.isLocal || !GameServer.hasInstance)
 			{
 				ShowPlayers();
@@ -81,7 +84,7 @@ namespace QuateVia.playerselector
 			user.CurrentGroup = user.LoadPlayerGroup(user.CurrentGroup.groupID) ?? user.CurrentGroup;
 			foreach (Player player in user.CurrentGroup.iterablePlayers)
 			{
-				if (player != null)
+				if (player != null && !PlayerManager.IsArchived(player.playerID))
 				{
 					GameObject entry = Instantiate(playerEntryModel);
 					entry.name = player.playerName;
@@ -97,7 +100,8 @@ namespace QuateVia.playerselector
 		}
 
 		/// <summary>
-		/// Makes the player the one who is playing, with their progress and overview loaded.
+		/// Makes the player the one who is playing, with their progress and overview loaded, and goes
+		/// on to the map.
 		/// </summary>
 		private void ChoosePlayer(Player player)
 		{
@@ -111,6 +115,7 @@ namespace QuateVia.playerselector
 			}
 			PlayerHandler.CurrentPlayer = player;
 			Debug.Log("Player " + player.playerName + " chosen");
+			Game.Instance.ActivateModule(SceneName.GameMapScene);
 		}
 
 		/// <summary>

@@ -46,6 +46,7 @@ namespace QuateVia.user
 				SignInService.SignIn(user, config.Account, config.Password);
 			}
 			CurrentUser = user;
+			PlayerManager.ResetArchivedList();
 			// The groups are found through the current user, so the handler is in place before they load.
 			instance = this;
 
