@@ -52,19 +52,16 @@ namespace QuateVia.Host
 			menu.menuType = type;
 			Transform buttons = UI("buttons", menu.transform).transform;
 			Button("ResumeButton", buttons, menu.CloseAllMenus);
-			MenuButton settings = Button("SettingsButton", buttons).gameObject.AddComponent<MenuButton>();
-			settings.menuName = "SettingsMenu";
-			settings.GetComponent<Button>().onClick.AddListener(settings.OnClick);
+			OpenMenuButton("SettingsButton", buttons, "SettingsMenu");
 			SoundMenuButton sound = Button("SoundButton", buttons).gameObject.AddComponent<SoundMenuButton>();
 			sound.GetComponent<Button>().onClick.AddListener(sound.OnClick);
 			ResolutionButton resolution = Button("ResolutionButton", buttons).gameObject.AddComponent<ResolutionButton>();
 			resolution.GetComponent<Button>().onClick.AddListener(resolution.OnClick);
 			Button("FeedbackButton", buttons);
-			MenuButton info = Button("infoButton", buttons).gameObject.AddComponent<MenuButton>();
-			info.menuName = "PlayerInfoSubmenu";
-			info.GetComponent<Button>().onClick.AddListener(info.OnClick);
-			Button("changePlayerButton", buttons).gameObject.SetActive(false);
-			UI<Image>("quitButtonIcon", Button("quitButton", buttons).transform).sprite = Icon("QuitIcon");
+			OpenMenuButton("infoButton", buttons, "PlayerInfoSubmenu");
+			PauseMenuExits exits = menu.gameObject.AddComponent<PauseMenuExits>();
+			Button("changePlayerButton", buttons, exits.ChangePlayer).gameObject.SetActive(false);
+			UI<Image>("quitButtonIcon", Button("quitButton", buttons, exits.QuitLevel).transform).sprite = Icon("QuitIcon");
 			menu.mapSprite = Icon("MapIcon");
 			Fill(menu);
 			return menu.gameObject;
@@ -148,5 +145,15 @@ namespace QuateVia.Host
 			dialog.stopButton.onClick.AddListener(dialog.Cancel);
 			return dialog.gameObject;
 		}
+	}
+
+	/// <summary>Stands in for the scripts of the pause menus' change-player and quit buttons.</summary>
+	public class PauseMenuExits : MonoBehaviour
+	{
+		/// <summary>Back to the player selector, as PlayerManagerExitMenu.ExitToPlayerSelector goes.</summary>
+		public void ChangePlayer() => Game.Instance.ActivateModule(SceneName.PlayerSelector);
+
+		/// <summary>Leaves the level for the map unrecorded, as a finished level moves on.</summary>
+		public void QuitLevel() => GameHandler.Instance.LevelFinished(SceneName.GameMapScene);
 	}
 }

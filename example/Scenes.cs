@@ -133,6 +133,16 @@ namespace QuateVia.Host
 			return b;
 		}
 
+		/// <summary>A button whose MenuButton opens the named menu.</summary>
+		public static Button OpenMenuButton(string name, Transform parent, string menuName)
+		{
+			Button b = Button(name, parent);
+			MenuButton opener = b.gameObject.AddComponent<MenuButton>();
+			opener.menuName = menuName;
+			b.onClick.AddListener(opener.OnClick);
+			return b;
+		}
+
 		/// <summary>A volume slider: Slider and AudioSource on its object, its output group on the
 		/// game's mixer, the mixer parameter of the music or effects engine, the slider wired to it.</summary>
 		public static SoundVolumeSlider VolumeSlider(string name, Transform parent, bool music)
@@ -233,9 +243,7 @@ namespace QuateVia.Host
 			selector.levelEntryModel = Button("LevelEntry", canvas).gameObject;
 			UI<TextMeshProUGUI>("Name", selector.levelEntryModel.transform);
 			selector.levelEntryModel.SetActive(false);
-			MenuButton pause = Button("PauseButton", canvas).gameObject.AddComponent<MenuButton>();
-			pause.menuName = "LevelSelectorPauseMenu";
-			pause.GetComponent<Button>().onClick.AddListener(pause.OnClick);
+			OpenMenuButton("PauseButton", canvas, "LevelSelectorPauseMenu");
 		}
 
 		/// <summary>

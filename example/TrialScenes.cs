@@ -100,11 +100,12 @@ namespace QuateVia.Host
 		}
 
 		/// <summary>The module's other bound objects (sound engine, behaviours, instructions text);
-		/// the forward button starts hidden.</summary>
+		/// the forward button starts hidden; Canvas/PauseButton opens the in-game pause menu.</summary>
 		static void TrialGame(BaseTrialGame module)
 		{
 			Fill(module);
 			module.forwardButton.SetActive(false);
+			OpenMenuButton("PauseButton", UI<Canvas>("Canvas", null).transform, "PauseMenu");
 		}
 
 		static TrialItemFactory Factory(string name, Transform parent, BaseTrialObject prefab)

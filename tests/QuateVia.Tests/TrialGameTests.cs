@@ -104,22 +104,58 @@ namespace QuateVia.Tests
 			Assert.InRange(log.levelTime, 5000, 10000);
 		}
 
-		[Fact]
-		public void AChosenPlayerPlaysALevelOfTheFileFromTheMapAndIsBackThereWithTheLevelRecorded()
+		/// <summary>Anna in the default group, chosen in the player selector: the map is shown.</summary>
+		private static void ChooseAnna()
 		{
 			Player anna = new Player(-1) { playerName = "Anna" };
 			PlayerHandler.SavePlayerToDisk(anna);
 			PlayerGroup all = user.UserHandler.Instance.CurrentUser.LoadDefaultGroup();
 			all.AddPlayer(anna);
 			all.SaveToFile();
-			Run("scene PlayerSelector", "click Canvas/PlayerList/Anna", "click Canvas/LevelList/Letters:A I O", "wait 1");
+			Run("scene PlayerSelector", "click Canvas/PlayerList/Anna");
+		}
+
+		[Fact]
+		public void AChosenPlayerPlaysALevelOfTheFileFromTheMapAndIsBackThereWithTheLevelRecorded()
+		{
+			ChooseAnna();
+			Run("click Canvas/LevelList/Letters:A I O", "wait 1");
 			Assert.Equal("A a", Text("DialogueGame/dialogue/dialogueText"));
 			Run("key Alpha1", "wait 2", "key Alpha2", "wait 2", "key Alpha2", "wait 3");
 			Assert.Equal("GameMapScene", SceneManager.GetActiveScene().name);
-			anna = PlayerHandler.CurrentPlayer;
+			Player anna = PlayerHandler.CurrentPlayer;
 			Assert.True(anna.playedLevels.IsPassed("Letters:A I O"));
 			Assert.Equal("Letters:A I O", anna.MiniLogs.ReadMiniLogs()[0].levelID);
 			Assert.Equal("Letters:U E S", Find("Canvas/LevelList").transform.GetChild(0).name);
+		}
+
+		[Fact]
+		public void ALevelPausedResumesAndQuitLeavesItUnrecordedForTheMap()
+		{
+			ChooseAnna();
+			Run("click Canvas/LevelList/Letters:A I O", "wait 1", "click Canvas/PauseButton");
+			Assert.Equal(0f, Time.timeScale);
+			Run("click Menus/PauseMenu/buttons/ResumeButton");
+			Assert.Equal(1f, Time.timeScale);
+			Run("key Alpha1", "wait 2", "click Canvas/PauseButton", "click Menus/PauseMenu/buttons/quitButton");
+			Assert.Equal("GameMapScene", SceneManager.GetActiveScene().name);
+			Assert.Equal(1f, Time.timeScale);
+			Assert.Equal(0, PlayerHandler.CurrentPlayer.playedLevels.GetTimesTriedAllLevels());
+			Assert.Empty(PlayerHandler.CurrentPlayer.MiniLogs.ReadMiniLogs());
+			Assert.Equal("Letters:A I O", Find("Canvas/LevelList").transform.GetChild(0).name);
+		}
+
+		[Fact]
+		public void ChangePlayerInTheMapsPauseMenuReturnsToTheSelectorAndAddsThePlayTime()
+		{
+			ChooseAnna();
+			Run("wait 3", "click Canvas/PauseButton", "click Menus/LevelSelectorPauseMenu/buttons/changePlayerButton");
+			Assert.Equal("PlayerSelector", SceneManager.GetActiveScene().name);
+			Assert.Null(PlayerHandler.CurrentPlayer);
+			Assert.Equal(1f, Time.timeScale);
+			Player anna = PlayerHandler.LoadPlayer(-1);
+			anna.LoadLocalProgressOverview();
+			Assert.InRange(anna.progressOverview.totalPlayTime, 3000, 4000);
 		}
 
 		[Fact]
