@@ -66,11 +66,9 @@ namespace QuateVia.Host
 					EngineHost.CreateObject("Background", group).AddComponent<BackgroundBlock>().IsDigged = cave;
 					if (cave) continue;
 					DiggableBlock dirt = EngineHost.CreateObject("Dirt", group).AddComponent<DiggableBlock>();
-					dirt.IsDigged = true;
 					Set(dirt, typeof(SpriteBlock), "spriteRenderer", SpriteOn(dirt.gameObject, new Color(0.6f, 0.4f, 0.2f)));
 					if (column != row - 2) continue;
 					RockBlock rock = EngineHost.CreateObject("Rock", group).AddComponent<RockBlock>();
-					rock.IsDigged = true;
 					Set(rock, typeof(SpriteBlock), "spriteRenderer", SpriteOn(rock.gameObject, Color.gray));
 					rock.IsVisible = false;
 				}
@@ -175,7 +173,7 @@ namespace QuateVia.Host
 			{
 				case Blocks x: return "Blocks, centre row " + x.Center.row + " column " + x.Center.column + ", at " + V(x.transform.position);
 				case BackgroundBlock x: return x.IsDigged ? "BackgroundBlock, dug" : "BackgroundBlock";
-				case DiggableBlock x: return x.GetType().Name + (x.IsDigged ? ", marked dug" : "");
+				case DiggableBlock x: return x.GetType().Name + (x.IsDigged ? ", dug" : "");
 				case SpriteRenderer x: return string.Format(CultureInfo.InvariantCulture, "sprite {0}, colour {1:0.##} {2:0.##} {3:0.##} alpha {4:0.##}, at {5}, scale {6}",
 					x.enabled ? "shown" : "hidden", x.color.r, x.color.g, x.color.b, x.color.a, V(x.transform.localPosition), V(x.transform.localScale));
 				case Animator x: return "animator state " + EngineHost.AnimatorState(x) + ", scale " + V(x.transform.localScale);

@@ -226,12 +226,11 @@ namespace QuateVia.GameServerStandIn
 			bool addPlayers = command == ZalnenorServerCommands.ADD_PLAYERS_TO_GROUP;
 			if (addPlayers || command == ZalnenorServerCommands.REMOVE_PLAYERS_FROM_GROUP)
 			{
-				// The client reads the group fields whatever the status.
 				long groupID = request.GetNextParameter<long>();
 				List<long> ids = ReadIDs(request, request.GetNextParameter<int>());
 				Group group = account == null ? null : FindGroup(account, groupID);
 				if (group == null)
-					return Reply(account == null ? ZalnenorStatusCode.InvalidUserID : ZalnenorStatusCode.InsufficientRights, groupID, null, 0, 0);
+					return Reply(account == null ? ZalnenorStatusCode.InvalidUserID : ZalnenorStatusCode.InsufficientRights);
 				foreach (long id in ids)
 				{
 					if (!addPlayers)
@@ -245,7 +244,7 @@ namespace QuateVia.GameServerStandIn
 				return reply;
 			}
 			if (account == null)
-				return Reply(command == ZalnenorServerCommands.SET_PLAYER_PIN ? ZalnenorStatusCode.InvalidAuthCode : ZalnenorStatusCode.InvalidUserID);
+				return Reply(ZalnenorStatusCode.InvalidUserID);
 
 			switch (command)
 			{
@@ -536,10 +535,9 @@ namespace QuateVia.GameServerStandIn
 				}
 				case ZalnenorServerCommands.SET_PLAYER_PIN:
 				{
-					// The client calls back only on OK and InvalidAuthCode.
 					PlayerRecord player = FindPlayer(account, request.GetNextParameter<long>());
 					if (player == null)
-						return Reply(ZalnenorStatusCode.InvalidAuthCode);
+						return Reply(ZalnenorStatusCode.InsufficientRights);
 					player.passCode = request.GetNextParameter<string>();
 					return Reply(ZalnenorStatusCode.OK);
 				}

@@ -67,6 +67,9 @@ namespace QuateVia.Tests
 			Assert.True(Thrown("Unable to walk through a wall!"));
 			Assert.True(Thrown("Cannot walk downwards!"));
 			AssertCentre(2, 2, new Vector3(-2, 2, 0));
+			// A group already dug is walked through, not dug again.
+			Run("click Canvas/DigLeft", "wait 1.1");
+			AssertCentre(2, 1, new Vector3(-1, 2, 0));
 		}
 
 		[Fact]

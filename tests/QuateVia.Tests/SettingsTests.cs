@@ -66,12 +66,12 @@ namespace QuateVia.Tests
 			OpenSettings("MeetFrequencies_1");
 			Assert.False(Shown("Menus/SettingsMenu/playerSettingsButton"));
 
-			OpenSettings("KirjaintenAanne");
+			OpenSettings("Card");
 			Run(Settings, "choose " + Menu + "lettercaseSettings/lettercaseDropdown 1");
 			Assert.Equal(ItemCase.Lower, PlayerHandler.CurrentPlayer.progress.GetLetterCase());
 			Assert.False(Shown(Menu + "readingLevelSettings"));
 
-			OpenSettings("Card", true);
+			OpenSettings("KirjaintenAanne", true);
 			Run(Settings);
 			Assert.False(Shown(Menu + "lettercaseSettings"));
 			Assert.Equal(5, Dropdown("readingLevel").options.Count);

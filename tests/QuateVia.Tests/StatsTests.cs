@@ -75,12 +75,12 @@ namespace QuateVia.Tests
 		public void EachChooserGivesThePlayersNextLevelsFromItsStreams()
 		{
 			Selector selector = new GameObject("map").AddComponent<Selector>();
-			Player player = NewPlayer(GameID.Card);
+			Player player = NewPlayer(GameID.KirjaintenAanne);
 			Assert.Equal(new[] { "Assessment:Letters", "Letters:A I O", "Letters:U E S" }, Next(selector));
 			player.progress.SetSetting(ProgressID.readingLevelSetting, ReadingLevelSetting.Fluency);
 			Assert.Equal(new[] { "Assessment:Letters", "Fluency:Sentences 1", "Fluency:Sentences 2" }, Next(selector));
 
-			player = NewPlayer(GameID.KirjaintenAanne);
+			player = NewPlayer(GameID.Card);
 			foreach (string id in new[] { "Letters:A I O", "Letters:U E S", "Letters:T K L" })
 				player.MiniLogs.SaveMiniLog(Log(id, 0, 1000, "a"));
 			Assert.Equal(new[] { "Stories:The cat", "Letters:M N R", "Syllables:Open syllables 1" }, Next(selector));

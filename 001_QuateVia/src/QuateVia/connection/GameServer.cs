@@ -262,6 +262,14 @@ namespace QuateVia.connection
 				
 				AuthServer.Instance.AuthSuccess ();
 
+				// A refused call carries no group, so the local group is left as it was.
+				if (serverResult != ZalnenorStatusCode.OK) {
+					Loom.QueueOnMainThread (()=> {
+						callback.Invoke(serverResult, null);
+					});
+					return;
+				}
+
 				// These fields must be consumed in order so the reader reaches the player count,
 				// even where a value is not used afterwards.
 				long myGroupID = response.GetNextParameter<long>();
@@ -1143,7 +1151,7 @@ namespace QuateVia.connection
                     }
                     else
                     {
-                        using (StreamWriter writer = new StreamWriter(playerIDDataFile.OpenWrite(), Encoding.UTF8))
+                        using (StreamWriter writer = new StreamWriter(playerIDDataFile.Create(), Encoding.UTF8))
                         {
                             writer.WriteLine(cursor);
                             foreach (long id in knownIDs)
@@ -1517,7 +1525,7 @@ namespace QuateVia.connection
 						callback(ZalnenorStatusCode.OK);
 					});
 				}
-				else if (serverResult == ZalnenorStatusCode.InvalidAuthCode) {
+				else {
 					Debug.LogWarning("Could not change player PIN: " + serverResult);
 					Loom.QueueOnMainThread(()=> {
 						callback(serverResult);

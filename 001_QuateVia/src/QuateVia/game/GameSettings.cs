@@ -263,7 +263,7 @@ namespace QuateVia.game
                     onlineSettings.allowIngameRegistration = true;
                     onlineSettings.forceLocalModeOnly = false;
 
-                    if (gameID == GameID.KirjaintenAanne)
+                    if (gameID == GameID.Card)
                     {
                         textSettings.letterCase = ItemCase.NO_CASE;
                         // No stream names are given here; this chooser receives its own stream

@@ -3,8 +3,8 @@ using UnityEngine;
 namespace QuateVia.ingame.digging
 {
 	/// <summary>
-	/// A block that is dug away. Once marked dug, its digging is shown as the progress goes from 0
-	/// to 1.
+	/// A block that is dug away: its digging is shown as the progress goes from 0 to 1, and then it
+	/// is dug.
 	/// </summary>
 	public class DiggableBlock : SpriteBlock
 	{
@@ -42,6 +42,7 @@ namespace QuateVia.ingame.digging
 				color.a = left;
 				CurrentRenderer.color = color;
 				CurrentRenderer.enabled = left > 0f;
+				IsDigged = IsDigged || left <= 0f;
 			}
 		}
 	}
