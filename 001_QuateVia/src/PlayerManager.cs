@@ -242,6 +242,7 @@ public class PlayerManager : GameModule
 	void OnDestroy()
 	{
 		SaveSortingOrder();
+		GInput.OnEscapePressedEvent -= OnEscPressed;
 
 		// Any running dim tween is stopped so it does not keep animating this screen's canvas
 		// group after the object is destroyed.
@@ -424,8 +425,8 @@ public class PlayerManager : GameModule
                     }
 
 					// This callback may arrive after the screen is hidden. The card is only shown
-					// if the expanded card still exists and this object is active; otherwise the
-					// progress indicator stays on.
+					// if the expanded card still exists and this object is active; the progress
+					// indicator goes off either way.
 					if (expandedCard != null && gameObject.activeSelf)
 					{
 						card.Init(player, this);
@@ -434,9 +435,9 @@ public class PlayerManager : GameModule
 						expandedCard.gameObject.SetActive(true);
 						expandedCard.SetupExpandedCard(this, card);
 						expandedCard.AnimateIn(card.transform.position);
-
-						progressIndicator.SetActive(false);
 					}
+
+					progressIndicator.SetActive(false);
 
 				}, forceUpdate);
 

@@ -400,11 +400,11 @@ public class PlayerManagerElement : MonoBehaviour
             Sprite sprite = Sprite.Create(player.Thumbnail, new Rect(0, 0, player.Thumbnail.width, player.Thumbnail.height), Vector2.zero, 1f, 0, SpriteMeshType.FullRect);
 
             icon.sprite = sprite;
+            icon.enabled = true;
         }
         else
         {
-            // With no thumbnail the icon is disabled; nothing here re-enables it when a later Init
-            // brings one.
+            // With no thumbnail the icon is disabled until a later Init brings one.
             icon.enabled = false;
         }
     }

@@ -194,6 +194,13 @@ namespace QuateVia.Tests
 			Assert.False(Shown("Menus/PauseMenu"));
 			Run("click Canvas/TestToggle");
 			Assert.True(Shown("ProgressDialogCanvas(Clone)"));
+
+			// A hidden item disables its bar; the dialog shown again shows it.
+			Get<ProgressDialogUI>("ProgressDialogCanvas(Clone)").SetParams(new ProgressDialogUI.ProgressParams("ProgressDialog") { hide = true });
+			Run("wait 0.1");
+			Assert.False(Shown("ProgressDialogCanvas(Clone)"));
+			Run("click Canvas/TestToggle", "click Canvas/TestToggle");
+			Assert.True(Shown("ProgressDialogCanvas(Clone)/ProgressBar"));
 		}
 
 		[Fact]

@@ -188,6 +188,9 @@ namespace QuateVia.Tests
 			Assert.Equal(0f, Time.timeScale);
 			Run("key Escape");
 			Assert.Equal(1f, Time.timeScale);
+			// Another player chosen since: the card, unloaded with the scene, shows them.
+			Run("scene PlayerSelector", "click Canvas/PlayerList/Cecilia", "scene Test", "click Canvas/PlayerInfoButton", O, "key Return", P + "secret");
+			Assert.Equal("Cecilia", Text(X + "nameText"));
 		}
 
 		[Fact]

@@ -25,12 +25,12 @@ namespace UnityEngine.UI
 
         [SerializeField] protected float m_DefaultDPI = 96f;
 
-        public Unit unit { get { return m_Unit; } set { m_Unit = value; } }
-        public float defaultDPI { get { return m_DefaultDPI; } set { m_DefaultDPI = value; } }
+        public Unit unit { get { return m_Unit; } set { m_Unit = value; m_PrevDpi = -1; } }
+        public float defaultDPI { get { return m_DefaultDPI; } set { m_DefaultDPI = value; m_PrevDpi = -1; } }
 
         /// <summary>
         /// Starts at -1, which no real DPI reading can match, so the first call always applies a
-        /// scale.
+        /// scale; the setters put it back to -1.
         /// </summary>
         private float m_PrevDpi = -1;
 
@@ -51,7 +51,8 @@ namespace UnityEngine.UI
         protected virtual void SetScaleFactor()
         {
             float curDpi = ScreenDPI.DPI;
-            // Recomputes only when the DPI changes, even though this runs every frame.
+            // Recomputes only when the DPI, the unit or the default DPI changes, even though this
+            // runs every frame.
             if (m_Canvas == null || curDpi == m_PrevDpi)
                 return;
 

@@ -77,14 +77,15 @@ namespace QuateVia.ui.menus
         }
 
         /// <summary>
-        /// Starts loading the level screen if it hasn't been loaded yet. Otherwise just expands the card.
+        /// Starts loading the level screen if it hasn't been loaded yet, or was unloaded with its
+        /// card by a scene change since. Otherwise just expands the card.
         /// </summary>
         private void PrepareOrOpenCard()
         {
-            if (!expandedCardLoaded)
+            if (!expandedCardLoaded || !IsPlayerCardReady)
             {
                 // Runs on the module's coroutine host; the flag is set inside the coroutine before
-                // any yield, so a second call expands instead of reloading.
+                // any yield.
                 GameModule.FindModule().StartCoroutine(LoadExpandedCardScene());
             }
             else
@@ -104,6 +105,7 @@ namespace QuateVia.ui.menus
             
             expandedCardScreen.SetActive(true);
             expandedCard.gameObject.SetActive(true);
+            expandedCard.dummyPlayerCard.Init(PlayerHandler.CurrentPlayer, null);
             expandedCard.SetupExpandedCard(null, expandedCard.dummyPlayerCard);
             expandedCard.AnimateIn(expandedCard.transform.position);
         }
@@ -161,8 +163,6 @@ namespace QuateVia.ui.menus
             // Resets to a hidden, unsubscribed state before the first open, so ExpandCard's active
             // check passes.
             CloseCard();
-            
-            expandedCard.dummyPlayerCard.Init(PlayerHandler.CurrentPlayer, null);
             
             ExpandCard();
         }

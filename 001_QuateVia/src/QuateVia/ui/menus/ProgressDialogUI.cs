@@ -129,6 +129,12 @@ namespace QuateVia.ui.menus
 
 		private void UpdateSize()
 		{
+			// the bars in use are shown again, also those an earlier hide disabled
+			for (int i = 0; i < progressItems.Count && i < bars.Count; i++)
+			{
+				bars[i].gameObject.SetActive(true);
+			}
+
 			if (bars.Count > progressItems.Count)
 			{
 				// disable the unnecessary items

@@ -82,8 +82,9 @@ namespace QuateVia.ZalnenorTools.serialization
 
         /// <summary>
         /// The prefab is deactivated during cloning, so the clone's Awake does not run until the
-        /// saved state has been applied by the initializer. Both are then restored to the prefab's
-        /// original active state.
+        /// saved state has been applied by the initializer. The prefab is restored to its original
+        /// active state right after the cloning, so also when the initializer fails, and the clone
+        /// takes that state after the initializer.
         /// </summary>
         private static GameObject Instantiate(GameObject prefab, Protobuf.GameObject.ProtoDynamicPrefab data, PreAwakeDelegate initializer = null)
         {
@@ -91,6 +92,7 @@ namespace QuateVia.ZalnenorTools.serialization
             prefab.SetActive(false);
 
             var clone = Object.Instantiate(prefab);
+            prefab.SetActive(active);
             if (clone == null)
             {
                 throw new InvalidOperationException("Failed to instantiate Object " + prefab);
@@ -105,7 +107,6 @@ namespace QuateVia.ZalnenorTools.serialization
                 initializer(script, data);
             }
 
-            prefab.SetActive(active);
             clone.SetActive(active);
             return clone;
         }
