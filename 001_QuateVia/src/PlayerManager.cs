@@ -1077,6 +1077,12 @@ public class PlayerManager : GameModule
 		{
 			for (int i = 0; i < elementsBeingProcessed.Count; i++)
 			{
+				if (elementsBeingProcessed[i] == null)
+				{
+					// Destroyed meanwhile, when another tab listed its cards anew.
+					continue;
+				}
+
 				CanvasGroup fader = elementsBeingProcessed[i].CanvasGroup;
 
 				if (fader.alpha > 0)

@@ -78,7 +78,8 @@ namespace QuateVia.Tests
 		public void ASignedInUsersSelectorListsThePlayersFromTheServerWithoutAWarningAndThePlayerManagerButtonWaitsForThem()
 		{
 			Start();
-			Register("Aino");
+			long group = (long)Call(done => gs.AddPlayerGroup("Class 1", (s, name, id) => done(id)))[0];
+			Register("Aino", group);
 			Register("Eero");
 			SceneManager.LoadScene("PlayerSelector");
 			EngineHost.RunFrames(1);
@@ -90,6 +91,11 @@ namespace QuateVia.Tests
 			Assert.True(Find("Canvas/PlayerManagerButton").GetComponent<Button>().interactable);
 			Assert.Equal("anna", Find("Canvas/LoggedUserName/userName").GetComponent<TMPro.TMP_Text>().text);
 			Assert.False(Shown("Canvas/LoggedUserName/warnings/warning"));
+
+			// The group chosen is still listed when the selector, opened again, has the groups anew.
+			Run("choose Canvas/PlayerGroupList/groupsDropdown 1", "scene PlayerSelector");
+			Commands.AwaitServers();
+			Assert.Equal(1, GameModule.FindModule<PlayerSelector>().UpdateSearchTerm("", false));
 		}
 
 		[Fact]

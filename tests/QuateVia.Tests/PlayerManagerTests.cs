@@ -143,6 +143,10 @@ namespace QuateVia.Tests
 			Run("scene PlayerSelector", "scene PlayerManager");
 			Assert.Equal(new[] { "Anna", "Daniel" }, Names());
 			Assert.Equal(new long[] { -2, -3 }, UserHandler.Instance.CurrentUser.LoadArchivedGroup().playerIDs);
+
+			// Another tab opened while the archived card fades out: archiving still works after.
+			Run(T(0), "click " + A + "archiveButton", Y, "click Canvas/ArchiveTab", "wait 0.5", V + "selectAllButton(Clone)", V + "unarchiveButton", "wait 0.5");
+			Assert.Empty(UserHandler.Instance.CurrentUser.LoadArchivedGroup().playerIDs);
 		}
 
 		[Fact]

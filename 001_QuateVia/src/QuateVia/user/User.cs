@@ -104,11 +104,12 @@ namespace QuateVia.user
 		}
 
 		/// <summary>
-		/// Makes the default group the current group.
+		/// Reads the current group anew, as its file may have changed; the default group when there
+		/// is none or the user has no rights to it.
 		/// </summary>
 		public void ResetCurrentPlayerGroup()
 		{
-			CurrentGroup = LoadDefaultGroup();
+			CurrentGroup = (CurrentGroup != null ? LoadPlayerGroup(CurrentGroup.groupID) : null) ?? LoadDefaultGroup();
 		}
 
 		public Player GetPlayer(long playerID)
