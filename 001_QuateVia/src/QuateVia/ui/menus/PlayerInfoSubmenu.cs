@@ -25,7 +25,6 @@ namespace QuateVia.ui.menus
 
         private GameObject expandedCardScreen;
         private PlayerManagerExpandedElement expandedCard;
-        private bool expandedCardLoaded;
         
         private void Awake()
         {
@@ -82,10 +81,9 @@ namespace QuateVia.ui.menus
         /// </summary>
         private void PrepareOrOpenCard()
         {
-            if (!expandedCardLoaded || !IsPlayerCardReady)
+            if (!IsPlayerCardReady)
             {
-                // Runs on the module's coroutine host; the flag is set inside the coroutine before
-                // any yield.
+                // Runs on the module's coroutine host.
                 GameModule.FindModule().StartCoroutine(LoadExpandedCardScene());
             }
             else
@@ -122,7 +120,6 @@ namespace QuateVia.ui.menus
         private IEnumerator LoadExpandedCardScene()
         {
             Game.SetPaused(true, PauseCause.Menu);
-            expandedCardLoaded = true;
             
             ProgressDialogUI.ShowProgressDialog(null, true);
             // Loaded additively so the current scene stays loaded underneath the card.
