@@ -1,6 +1,6 @@
 // The host's settings prefabs: the settings menu, the player settings menu (a menu, or embedded in
 // the host-only scene PlayerSettingsEmbedded), the PIN dialog with its picture collection, the
-// ContentLanguages asset read from 001_QuateVia/Resources/ContentLanguages.txt.
+// ContentLanguages asset read from Resources/ContentLanguages.txt.
 // Buttons are wired as Unity's inspector would. Written for this project.
 using System.Collections.Generic;
 using System.IO;

@@ -99,7 +99,7 @@ namespace UnityEngine
 			Resources.Register(path, () => made ? made : (made = make()));
 		}
 
-		/// <summary>The game's Resources folder; by default 001_QuateVia/Resources, found by walking
+		/// <summary>The game's Resources folder; by default Resources, found by walking
 		/// up from the current directory and from the application's base directory.</summary>
 		public static string ResourcesFolder
 		{
@@ -111,7 +111,7 @@ namespace UnityEngine
 		{
 			for (DirectoryInfo d = new DirectoryInfo(dir); d != null; d = d.Parent)
 			{
-				string p = Path.Combine(d.FullName, "001_QuateVia", "Resources");
+				string p = Path.Combine(d.FullName, "Resources");
 				if (Directory.Exists(p)) return p;
 			}
 			return null;
