@@ -247,7 +247,7 @@ namespace QuateVia.Host
 		static string Describe(Component c)
 		{
 			if (c is Behaviour b && !b.enabled) return c.GetType().Name + " disabled";
-			if (Scenes.DescribeIssue13(c) is string issue13) return issue13;
+			if (Scenes.DescribeDiggingAndSaving(c) is string description) return description;
 			switch (c)
 			{
 				case Button x: return x.IsInteractable() ? "button" : "button, not interactable";

@@ -1,4 +1,4 @@
-// The host's scenes of issue 13. Digging: the ground's block groups (dirt, hidden rocks,
+// The host's scenes of the digging game and of saving a scene. Digging: the ground's block groups (dirt, hidden rocks,
 // backgrounds), the digger, the avatar with its model prefab (an animator whose Walk clip sends the
 // footstep events), the digging sounds and the main camera with its shake, and buttons that dig,
 // walk or hit in each direction from the ground's centre, as the digging module would. SaveGame: a
@@ -167,7 +167,7 @@ namespace QuateVia.Host
 		static string V(Vector3 v) => string.Format(CultureInfo.InvariantCulture, "({0:0.##}, {1:0.##}, {2:0.##})", v.x, v.y, v.z);
 
 		/// <summary>How show prints the components of these scenes, or null for the usual text.</summary>
-		public static string DescribeIssue13(Component c)
+		public static string DescribeDiggingAndSaving(Component c)
 		{
 			switch (c)
 			{

@@ -1,5 +1,4 @@
-// Replacement of the GoKitLite tween library (Prime31.GoKitLite), written from the game's calls
-// (gaps/unity_api.md section 8), not from the library's code. Tweens advance in Update with the
+// Replacement of the GoKitLite tween library (Prime31.GoKitLite), written from the game's calls, not from the library's code. Tweens advance in Update with the
 // engine stand-in's Time.deltaTime.
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: scene components (Camera, Canvas, CanvasGroup, renderers, audio)
-// animation (Animator, AnimationClip, AnimationEvent) and scene management. Written from the game's calls (gaps/unity_api.md), not from Unity's code.
+// animation (Animator, AnimationClip, AnimationEvent) and scene management. Written from the game's calls, not from Unity's code.
 // Nothing is drawn or played: the components keep what they are told.
 using System.Collections.Generic;
 

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine: the internal machinery behind the object model (lifecycle and
 // message methods found by reflection, Instantiate, deferred Destroy, scenes, the frame loop and
-// coroutines). Written from the game's calls and DESIGN.md, not from Unity's code.
+// coroutines). Written from the game's calls, not from Unity's code.
 using System;
 using System.Collections;
 using System.Collections.Generic;

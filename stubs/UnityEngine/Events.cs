@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: UnityEngine.Events and UnityEngine.EventSystems. Written from the
-// game's calls (gaps/unity_api.md), not from Unity's code. Listeners bound to an object are copied by Instantiate.
+// game's calls, not from Unity's code. Listeners bound to an object are copied by Instantiate.
 using System;
 using System.Collections.Generic;
 

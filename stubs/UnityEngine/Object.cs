@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: the object model (Object, Component, Behaviour, MonoBehaviour,
-// GameObject, Transform, RectTransform, ScriptableObject). Written from the game's calls
-// (gaps/unity_api.md), not from Unity's code. The lifecycle machinery lives in Engine.cs.
+// GameObject, Transform, RectTransform, ScriptableObject). Written from the game's calls, not from Unity's code. The lifecycle machinery lives in Engine.cs.
 using System;
 using System.Collections;
 using System.Collections.Generic;

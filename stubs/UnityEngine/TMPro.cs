@@ -1,5 +1,4 @@
-// Stand-in for TextMeshPro (namespace TMPro) as the game uses it. Written from the game's calls
-// (gaps/unity_api.md) and DESIGN.md, not from TextMeshPro's code. Nothing is drawn.
+// Stand-in for TextMeshPro (namespace TMPro) as the game uses it. Written from the game's calls, not from TextMeshPro's code. Nothing is drawn.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,5 +1,4 @@
-// Stand-in for the Unity engine: UnityEngine.UI. Written from the game's calls
-// (gaps/unity_api.md) and DESIGN.md, not from Unity's code. Nothing is drawn; the components keep
+// Stand-in for the Unity engine: UnityEngine.UI. Written from the game's calls, not from Unity's code. Nothing is drawn; the components keep
 // their values and raise their events.
 using System;
 using System.Collections.Generic;

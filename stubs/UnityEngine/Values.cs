@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: value types, math, enums and attributes. Written from the game's
-// calls (gaps/unity_api.md), not from Unity's code. Nothing here is Unity's own source.
+// calls, not from Unity's code. Nothing here is Unity's own source.
 using System;
 
 namespace UnityEngine

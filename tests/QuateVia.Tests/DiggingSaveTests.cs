@@ -9,7 +9,7 @@ using Xunit;
 
 namespace QuateVia.Tests
 {
-	/// <summary>The jobs of issue 13 through the host's Digging and SaveGame scenes.</summary>
+	/// <summary>The digging game and saving a scene through the host's Digging and SaveGame scenes.</summary>
 	[Collection("Engine")]
 	public class DiggingSaveTests : EngineTest
 	{

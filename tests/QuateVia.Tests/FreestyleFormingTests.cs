@@ -14,8 +14,8 @@ using Xunit;
 
 namespace QuateVia.Tests
 {
-	/// <summary>FreestyleForming played on its test level through the host's scene and commands
-	/// (issue 12), and the content and known-word rules it rests on.</summary>
+	/// <summary>FreestyleForming played on its test level through the host's scene and commands,
+	/// and the content and known-word rules it rests on.</summary>
 	[Collection("Engine")]
 	public class FreestyleFormingTests : EngineTest
 	{

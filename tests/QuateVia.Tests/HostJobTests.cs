@@ -15,7 +15,7 @@ using Xunit;
 namespace QuateVia.Tests
 {
 	/// <summary>
-	/// The jobs of issue 3, run through the game's own code as the host joins it: the host's scenes
+	/// Game start, modules, menus and the host, run through the game's own code as the host joins it: the host's scenes
 	/// and prefabs, the game started from Boot, and the host's commands.
 	/// </summary>
 	[Collection("Engine")]

@@ -20,7 +20,7 @@ using F = PlayerManagerSort.SortField;
 
 namespace QuateVia.Tests
 {
-	/// <summary>Issue 9's jobs through the host's PlayerManager scene, local and online, and their rules.</summary>
+	/// <summary>The player manager and its dialogs through the host's PlayerManager scene, local and online, and their rules.</summary>
 	[Collection("Engine")]
 	public class PlayerManagerTests : EngineTest
 	{

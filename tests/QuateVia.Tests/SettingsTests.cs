@@ -16,7 +16,7 @@ using Xunit;
 namespace QuateVia.Tests
 {
 	/// <summary>
-	/// The jobs of issue 10 through the host's menus, for player Anna chosen in the player selector.
+	/// Player settings, the PIN dialog and the settings menu through the host's menus, for player Anna chosen in the player selector.
 	/// </summary>
 	[Collection("Engine")]
 	public class SettingsTests : EngineTest

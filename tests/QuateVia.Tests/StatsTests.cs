@@ -16,7 +16,7 @@ using Xunit;
 
 namespace QuateVia.Tests
 {
-	/// <summary>The jobs of issue 8 over minilogs written with the game's own classes, and their rules.</summary>
+	/// <summary>Level lists, player statistics and alerts over minilogs written with the game's own classes, and their rules.</summary>
 	[Collection("Engine")]
 	public class StatsTests : EngineTest
 	{

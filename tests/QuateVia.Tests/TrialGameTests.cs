@@ -15,8 +15,8 @@ using Xunit;
 
 namespace QuateVia.Tests
 {
-	/// <summary>The trial games of issue 11 played on their test levels through the host's scenes and
-	/// commands, a level of the levels file played from the map (issue 16), and the content rules they
+	/// <summary>The trial games played on their test levels through the host's scenes and
+	/// commands, a level of the levels file played from the map, and the content rules they
 	/// rest on.</summary>
 	[Collection("Engine")]
 	public class TrialGameTests : EngineTest

@@ -16,7 +16,7 @@ using Xunit;
 namespace QuateVia.Tests
 {
 	/// <summary>
-	/// The jobs of issue 6 through the host's PlayerSelector scene, with users, players and groups
+	/// The player selector through the host's PlayerSelector scene, with users, players and groups
 	/// made by the game's own classes, and the rules they rest on.
 	/// </summary>
 	[Collection("Engine")]
