@@ -905,9 +905,9 @@ public class PlayerManager : GameModule
 		{
 			Debug.Log(e.Message);
 		}
-		catch (FileNotFoundException fnante)
+		catch (FileNotFoundException fnfe)
 		{
-			Debug.Log(fnante.Message);
+			Debug.Log(fnfe.Message);
 		}
 		catch (IOException ioe)
 		{
@@ -1193,11 +1193,11 @@ public class PlayerManager : GameModule
         // their own sorting. If the saved field matches no sort control, firstSort is used.
         PlayerManagerSort.SortField sortField = (PlayerManagerSort.SortField)PlayerPrefs.GetInt(GetUserSettingsKey(SETTING_KEY_SORTING_ORDER), (int)firstSort.sortField);
 
-        foreach (PlayerManagerSort sortField2 in sortFields)
+        foreach (PlayerManagerSort sorter in sortFields)
         {
-            if (sortField2.sortField == sortField)
+            if (sorter.sortField == sortField)
             {
-                playerSort = sortField2;
+                playerSort = sorter;
                 break;
             }
         }

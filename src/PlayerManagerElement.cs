@@ -171,7 +171,7 @@ public class PlayerManagerElement : MonoBehaviour
             alertLevel = value;
 
             Color bgColor;
-            bool icShow = false;
+            bool showAlertIcon = false;
             Color alertColor = Color.white;
 
             switch (alertLevel)
@@ -182,12 +182,12 @@ public class PlayerManagerElement : MonoBehaviour
                 // icon.
                 default:
                     bgColor = normalBGColor;
-                    icShow = false;
+                    showAlertIcon = false;
                     break;
                 
                 case PlayerAlertLevel.MediumAlert:
                     bgColor = mediumAlertBGColor;
-                    icShow = true;
+                    showAlertIcon = true;
                     // The icon tint comes from the shared icon collection, so alertIcons must be
                     // assigned before a medium or high level is set.
                     alertColor = this.alertIcons.mediumAlert.color;
@@ -195,7 +195,7 @@ public class PlayerManagerElement : MonoBehaviour
 
                 case PlayerAlertLevel.HighAlert:
                     bgColor = highAlertBGColor;
-                    icShow = true;
+                    showAlertIcon = true;
                     alertColor = alertIcons.highAlert.color;
                     break;
             }
@@ -205,7 +205,7 @@ public class PlayerManagerElement : MonoBehaviour
 
             if (alertIcon != null)
             {
-                alertIcon.gameObject.SetActive(icShow);
+                alertIcon.gameObject.SetActive(showAlertIcon);
                 alertIcon.color = alertColor;
             }
         }
@@ -409,14 +409,14 @@ public class PlayerManagerElement : MonoBehaviour
         }
     }
 
-	protected void SetID(long playerID)
+	protected void SetID(long id)
 	{
 		// The ID is shown only with cheats enabled or in a debug build, and its text is set only
 		// when shown.
 		idText.gameObject.SetActive(QuateVia.Ekapeli.CheatsEnabled || QuateVia.Game.IsDebugBuild);
 		if (idText.gameObject.activeSelf)
 		{
-			idText.text = playerID.ToString();
+			idText.text = id.ToString();
 		}
 	}
 

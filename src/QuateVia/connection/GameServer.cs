@@ -77,8 +77,7 @@ namespace QuateVia.connection
 		
         internal AnalysisData GetPlayerAnalysisData (long playerID, bool fetchFromServer)
         {
-            AnalysisData analysisData = AnalysisData.LoadFromFile(playerID);
-            return analysisData;
+            return AnalysisData.LoadFromFile(playerID);
         }
         internal void SendPlayerAnalysisData (AnalysisData analysisData, bool sendToServer)
         {
@@ -286,10 +285,10 @@ namespace QuateVia.connection
 				PlayerGroup localGroup = null;
 				// Group ID -1 maps to the user's default group and -2 to the archived group. The
 				// loaded group is re-tagged with that ID.
-				if (groupID == -1) {
+				if (groupID == PlayerGroup.DEFAULT_GROUP_ID) {
 					localGroup = UserHandler.Instance.CurrentUser.LoadDefaultGroup();
 					localGroup.groupID = groupID;
-				} else if (groupID == -2) {
+				} else if (groupID == PlayerGroup.ARCHIVED_GROUP_ID) {
 					localGroup = UserHandler.Instance.CurrentUser.LoadArchivedGroup();
 					localGroup.groupID = groupID;
 				} else {
@@ -375,10 +374,10 @@ namespace QuateVia.connection
 					return;
 				}
 				
-				long playerid = response.GetNextParameter<long>();
+				long newPlayerID = response.GetNextParameter<long>();
 				
 				Loom.QueueOnMainThread(()=>{
-					callback.Invoke(ZalnenorStatusCode.OK, player, player.playerID, playerid);
+					callback.Invoke(ZalnenorStatusCode.OK, player, player.playerID, newPlayerID);
 				});
 			});
 		}
@@ -436,10 +435,10 @@ namespace QuateVia.connection
 					int playerCount = response.GetNextParameter<int>();
 
 					PlayerGroup localGroup = null;
-					if (groupID == -1) {
+					if (groupID == PlayerGroup.DEFAULT_GROUP_ID) {
 						localGroup = UserHandler.Instance.CurrentUser.LoadDefaultGroup();
 						localGroup.groupID = groupID;
-					} else if (groupID == -2) {
+					} else if (groupID == PlayerGroup.ARCHIVED_GROUP_ID) {
 						localGroup = UserHandler.Instance.CurrentUser.LoadArchivedGroup();
 						localGroup.groupID = groupID;
 					} else {
@@ -1122,10 +1121,10 @@ namespace QuateVia.connection
             } catch (Exception e) {
                 Debug.LogException(e);
             }
-			getPlayerIDsResearch2(cursor, knownIDs, playerIDDataFile, callback);
+			getPlayerIDsResearchPage(cursor, knownIDs, playerIDDataFile, callback);
 		}
 
-		private void getPlayerIDsResearch2(string cursor, HashSet<long> knownIDs, FileInfo playerIDDataFile, getPlayerIDsResearchCallback callback)
+		private void getPlayerIDsResearchPage(string cursor, HashSet<long> knownIDs, FileInfo playerIDDataFile, getPlayerIDsResearchCallback callback)
 		{
 			int count = 0;
 			ZalnenorRequestPacket request = new ZalnenorRequestPacket(ZalnenorServerCommands.GET_PLAYER_IDS_RESEARCH);
@@ -1147,7 +1146,7 @@ namespace QuateVia.connection
                     // file is written only then, with the final cursor first.
                     if (count > 0)
                     {
-                        getPlayerIDsResearch2(cursor, knownIDs, playerIDDataFile, callback);
+                        getPlayerIDsResearchPage(cursor, knownIDs, playerIDDataFile, callback);
                     }
                     else
                     {

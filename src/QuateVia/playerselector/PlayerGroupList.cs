@@ -97,21 +97,21 @@ namespace QuateVia.playerselector
                 // Set size to groupCount
                 groupIDs = new long[groups.Count];
 
-                groupIDs[0] = -1; // first one is the default group...
+                groupIDs[0] = PlayerGroup.DEFAULT_GROUP_ID; // first one is the default group...
                 int index = 1;
-                foreach (var pair in groups)
+                foreach (var group in groups)
                 {
-                    string groupName = pair.groupName;
+                    string groupName = group.groupName;
 
                     // Skipped groups do not advance index. This keeps groupIDs aligned with the
                     // dropdown options.
-                    if (pair.isDefault)
+                    if (group.isDefault)
                     {
                         // Default already added
                         continue;
                     }
 
-                    if (pair.isArchived)
+                    if (group.isArchived)
                     {
                         // Dont show archived groups
                         continue;
@@ -119,7 +119,7 @@ namespace QuateVia.playerselector
 
                     // A current group that is the default or is archived never matches here, so
                     // the selection stays at index 0.
-                    if (pair.groupID == UserHandler.Instance.CurrentUser.CurrentGroup.groupID)
+                    if (group.groupID == UserHandler.Instance.CurrentUser.CurrentGroup.groupID)
                     {
                         Debug.Log("Current group: " + groupName);
 
@@ -127,7 +127,7 @@ namespace QuateVia.playerselector
                     }
 
                     groupsDropdown.options.Add(new TMP_Dropdown.OptionData(groupName));
-                    groupIDs[index] = pair.groupID;
+                    groupIDs[index] = group.groupID;
 
                     index++;
                 }
@@ -164,12 +164,12 @@ namespace QuateVia.playerselector
         {
             // newVal is a dropdown index, and groupIDs turns it back into a group ID. Picking the
             // group that is already current does nothing.
-            long index = groupIDs[newVal];
+            long groupID = groupIDs[newVal];
             // load group to be used
 
-            if (index != UserHandler.Instance.CurrentUser.CurrentGroup.groupID)
+            if (groupID != UserHandler.Instance.CurrentUser.CurrentGroup.groupID)
             {
-                ReloadPlayerGroup(index);
+                ReloadPlayerGroup(groupID);
             }
 
         }

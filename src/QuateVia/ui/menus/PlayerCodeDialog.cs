@@ -112,12 +112,12 @@ namespace QuateVia.ui.menus
             {
                 availableImage.sprite = null;
             }
-            foreach(var image in selectedSlots)
+            foreach(var slot in selectedSlots)
             {
-                image.image.gameObject.SetActive(false);
-                image.image.sprite = null;
-                image.image.color = Color.white;
-                image.text.text = string.Empty;
+                slot.image.gameObject.SetActive(false);
+                slot.image.sprite = null;
+                slot.image.color = Color.white;
+                slot.text.text = string.Empty;
             }
         }
 
