@@ -47,7 +47,7 @@ namespace QuateVia.player.stats
                 float knowledgeUpper = QuateVia.adaptation.PlayerKnowledge.GetItemKnowledge(player, letter.ToUpperInvariant());
                 float knowledge = Mathf.Max(knowledgeLower, knowledgeUpper);
                 // A letter counts as known only at knowledge 4 or more.
-                if (knowledge >= 4f)
+                if (knowledge >= QuateVia.adaptation.PlayerKnowledge.DEFAULT_KNOWN_LIMIT)
                 {
                     knownLetters++;
                 }
@@ -305,8 +305,7 @@ namespace QuateVia.player.stats
             {
                 // Divides by the fixed 50 even before 50 trials arrive, so 20 correct of 25 seen
                 // gives 0.4, not 0.8.
-                float result = Mathf.Clamp01((float)correctAnswers / NUM_SAMPLES);
-                return result;
+                return Mathf.Clamp01((float)correctAnswers / NUM_SAMPLES);
             }
         }
 
@@ -340,8 +339,7 @@ namespace QuateVia.player.stats
                 // targets.
                 totalLetters += trial.target.Length;
 
-                float time = trial.trialSelectableTime;
-                totalTime += time;
+                totalTime += trial.trialSelectableTime;
 
                 if (++trialsProcessed >= NUM_SAMPLES)
                 {
@@ -359,8 +357,7 @@ namespace QuateVia.player.stats
                 }
                 // For example 500 letters over 250 seconds gives 2 letters per second, shown as
                 // 120 per minute.
-                float result = ((float)totalLetters) / totalTime;
-                return result;
+                return totalLetters / totalTime;
             }
         }
     }
@@ -398,7 +395,6 @@ namespace QuateVia.player.stats
             {
                 player.Alerts.Clear();
             }
-            ProgressOverview progress = player.progressOverview;
         }
 
         public override bool OnPlayerDataProcessTrial(Player player, Protobuf.Logging.ProtoMiniLogTrial trial, Protobuf.Logging.ProtoMiniLog log)
