@@ -37,7 +37,7 @@ namespace QuateVia.ZalnenorTools
         public static string MSToMinSecStr(long ms)
         {
             // For 125500 ms this gives "2m 5.50s", with seconds formatted to two decimals.
-            int minutes = (int)(ms / 1000 / 60);
+            int minutes = (int)(ms / ONE_MINUTE_MS);
             float seconds = ms % ONE_MINUTE_MS / 1000f;
             return string.Format("{0}m {1:0.00}s", minutes, seconds);
         }

@@ -26,7 +26,7 @@ namespace QuateVia.stringutils
 
             try
             {
-                return (byte)byte.Parse(str.Trim());
+                return byte.Parse(str.Trim());
             }
             catch (FormatException)
             {

@@ -134,7 +134,7 @@ namespace QuateVia.ingame.digging
 						// visuals.
 						if (obstacleBlock == null && diggableBlock is RockBlock)
 						{
-							obstacleBlock = (RockBlock)diggableBlock;
+							obstacleBlock = diggableBlock;
 						}
 
 						if (!diggableBlock.IsDigged)
@@ -205,9 +205,9 @@ namespace QuateVia.ingame.digging
 			// down.
 			if (direction == DigStep.Down && digDepthCounter > 1 && backgroundObjects[0].activeSelf)
 			{
-				foreach (GameObject gameObject in backgroundObjects)
+				foreach (GameObject backgroundObject in backgroundObjects)
 				{
-					gameObject.SetActive(false);
+					backgroundObject.SetActive(false);
 				}
 			}
 		}
@@ -274,8 +274,7 @@ namespace QuateVia.ingame.digging
 					}
 				}
 			});
-			var tweenOb = GoKitLite.instance.customAction(this.transform, duration, stepHandler);
-			var tweenId = tweenOb.getId();
+			var tweenId = GoKitLite.instance.customAction(this.transform, duration, stepHandler).getId();
 			while(GoKitLite.instance.isTweenActive(tweenId))
 			{
 				yield return null;

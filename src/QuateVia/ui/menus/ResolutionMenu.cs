@@ -73,7 +73,7 @@ namespace QuateVia.ui.menus
 
             qualitySlider.minValue = 0;
             qualitySlider.maxValue = QualitySettings.names.Length - 1;
-            qualitySlider.value = (float)QualitySettings.GetQualityLevel();
+            qualitySlider.value = QualitySettings.GetQualityLevel();
             // Remembered for a revert. Quality is restored along with the resolution.
             previousQualityLevel = (int)qualitySlider.value;
 
