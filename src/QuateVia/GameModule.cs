@@ -1,4 +1,7 @@
+using TMPro;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
 
 namespace QuateVia
 {
@@ -27,6 +30,20 @@ namespace QuateVia
 		public virtual bool ExitModule()
 		{
 			return true;
+		}
+
+		/// <summary>
+		/// Copies the entry model into the list: a button named and labelled with the text, which
+		/// calls onClick.
+		/// </summary>
+		protected GameObject CreateListEntry(GameObject model, Transform list, string text, UnityAction onClick)
+		{
+			GameObject entry = Instantiate(model);
+			entry.name = text;
+			entry.transform.SetParent(list, false);
+			entry.GetComponentInChildren<TMP_Text>(true).text = text;
+			entry.GetComponent<Button>().onClick.AddListener(onClick);
+			return entry;
 		}
 	}
 }

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using QuateVia.levels;
-using TMPro;
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace QuateVia.levelselector
 {
@@ -43,12 +41,8 @@ namespace QuateVia.levelselector
 			entries.Clear();
 			foreach (GameLevel level in nextPlayLevels)
 			{
-				GameObject entry = Instantiate(levelEntryModel);
-				entry.name = level.levelID;
-				entry.transform.SetParent(levelList, false);
-				entry.GetComponentInChildren<TMP_Text>(true).text = level.levelID;
 				GameLevel chosen = level;
-				entry.GetComponent<Button>().onClick.AddListener(() => PlayLevel(chosen));
+				GameObject entry = CreateListEntry(levelEntryModel, levelList, level.levelID, () => PlayLevel(chosen));
 				entry.SetActive(true);
 				entries.Add(entry);
 			}

@@ -3,9 +3,7 @@ using QuateVia.connection;
 using QuateVia.player;
 using QuateVia.Protobuf.User;
 using QuateVia.user;
-using TMPro;
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace QuateVia.playerselector
 {
@@ -86,12 +84,8 @@ namespace QuateVia.playerselector
 			{
 				if (player != null && !PlayerManager.IsArchived(player.playerID))
 				{
-					GameObject entry = Instantiate(playerEntryModel);
-					entry.name = player.playerName;
-					entry.transform.SetParent(playerList, false);
-					entry.GetComponentInChildren<TMP_Text>(true).text = player.playerName;
 					Player chosen = player;
-					entry.GetComponent<Button>().onClick.AddListener(() => ChoosePlayer(chosen));
+					GameObject entry = CreateListEntry(playerEntryModel, playerList, player.playerName, () => ChoosePlayer(chosen));
 					entries.Add(new KeyValuePair<Player, GameObject>(player, entry));
 				}
 			}
