@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using QuateVia.Host;
+using QuateVia.player;
+using QuateVia.user;
 using TMPro;
 using UnityEngine;
 using Xunit;
@@ -56,6 +58,18 @@ namespace QuateVia.Tests
 				Assert.DoesNotContain("cannot ", output.ToString());
 				Assert.DoesNotContain("bad argument", output.ToString());
 			}
+		}
+
+		/// <summary>Saves the players and adds them to the current user's default group.</summary>
+		protected static void SaveInDefaultGroup(params Player[] players)
+		{
+			PlayerGroup all = UserHandler.Instance.CurrentUser.LoadDefaultGroup();
+			foreach (Player player in players)
+			{
+				PlayerHandler.SavePlayerToDisk(player);
+				all.AddPlayer(player);
+			}
+			all.SaveToFile();
 		}
 
 		internal static GameObject Find(string path)

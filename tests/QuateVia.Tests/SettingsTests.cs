@@ -36,10 +36,7 @@ namespace QuateVia.Tests
 			}
 			else if (Reread(edition) == null)
 			{
-				PlayerGroup all = user.UserHandler.Instance.CurrentUser.LoadDefaultGroup();
-				PlayerHandler.SavePlayerToDisk(anna);
-				all.AddPlayer(anna);
-				all.SaveToFile();
+				SaveInDefaultGroup(anna);
 			}
 			Run("scene PlayerSelector", "click Canvas/PlayerList/Anna");
 			if (!inLevelSelector) Run("scene Test");

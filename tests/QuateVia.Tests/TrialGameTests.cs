@@ -107,11 +107,7 @@ namespace QuateVia.Tests
 		/// <summary>Anna in the default group, chosen in the player selector: the map is shown.</summary>
 		private static void ChooseAnna()
 		{
-			Player anna = new Player(-1) { playerName = "Anna" };
-			PlayerHandler.SavePlayerToDisk(anna);
-			PlayerGroup all = user.UserHandler.Instance.CurrentUser.LoadDefaultGroup();
-			all.AddPlayer(anna);
-			all.SaveToFile();
+			SaveInDefaultGroup(new Player(-1) { playerName = "Anna" });
 			Run("scene PlayerSelector", "click Canvas/PlayerList/Anna");
 		}
 

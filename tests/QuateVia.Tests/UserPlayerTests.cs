@@ -32,16 +32,7 @@ namespace QuateVia.Tests
 		private static User MakeUserData()
 		{
 			User user = UserHandler.Instance.CurrentUser;
-			PlayerGroup all = user.LoadDefaultGroup();
-			string[] names = { "Anna", "Antti", "Bertta" };
-			for (int i = 0; i < names.Length; i++)
-			{
-				Player player = new Player(-1 - i);
-				player.playerName = names[i];
-				PlayerHandler.SavePlayerToDisk(player);
-				all.AddPlayer(player);
-			}
-			all.SaveToFile();
+			SaveInDefaultGroup(new Player(-1) { playerName = "Anna" }, new Player(-2) { playerName = "Antti" }, new Player(-3) { playerName = "Bertta" });
 			PlayerGroup five = new PlayerGroup(5, "Class 5");
 			five.playerIDs.Add(-3);
 			five.SaveToFile();
